@@ -2,7 +2,6 @@ using System;
 
 using System.ComponentModel;
 
-using ProximityToolkit.Math;
 using ProximityToolkit;
 
 namespace ProximityToolkit

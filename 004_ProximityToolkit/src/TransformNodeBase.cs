@@ -32,7 +32,7 @@ namespace ProximityToolkit
                 else if (TransformParent == null && localtransform != null)
                     return localtransform;
                 else
-                    return Matrix.Identity(3);
+                    return Matrix.Identity(4);
             }
         }
 

@@ -6,7 +6,7 @@ using ProximityToolkit.Visualization;
 namespace ProximityToolkit.Collision {
     /// <summary>
     /// Corners are stored as the origin plus three edge vectors. Index 0 is the origin, 1 = +x, 2 =
-    /// +y, 3 = +z, 4 = +x+y, 5 = +x+z, 6 = +y+z, 7 = +x+y+z.
+    /// +y, 3 = +z, 4 = +y+z, 5 = +x+z, 6 = +x+y, 7 = +x+y+z.
     /// </summary>
     [Description("Collision class representing a 6-sided box.")]
     public class Box : CollisionBase, ICloneable {
@@ -151,9 +151,9 @@ namespace ProximityToolkit.Collision {
             corners[1] = basis.Apply(new Vector3(1, 0, 0));
             corners[2] = basis.Apply(new Vector3(0, 1, 0));
             corners[3] = basis.Apply(new Vector3(0, 0, 1));
-            corners[4] = basis.Apply(new Vector3(1, 1, 0));
+            corners[4] = basis.Apply(new Vector3(0, 1, 1));
             corners[5] = basis.Apply(new Vector3(1, 0, 1));
-            corners[6] = basis.Apply(new Vector3(0, 1, 1));
+            corners[6] = basis.Apply(new Vector3(1, 1, 0));
             corners[7] = basis.Apply(new Vector3(1, 1, 1));
 
             // Faces are built after all eight corners because every Get*Side method reads from the

@@ -257,9 +257,9 @@ namespace ProximityToolkit.Collision
         public void DetectCollision(Point point, Square plane)
         {
             Vector3 p = plane.ToPlane(point.Location);
-            // Inside the square's footprint in plane units (0..Width, 0..Height), the nearest
+            // Inside the square's footprint in plane units (0..1 along each edge), the nearest
             // point is the perpendicular foot.
-            if (p.X >= 0 && p.X <= plane.Width && p.Y >= 0 && p.Y <= plane.Height)
+            if (p.X >= 0 && p.X <= 1 && p.Y >= 0 && p.Y <= 1)
             {
                 // The collision test uses exact equality with zero, so only points exactly on the
                 // surface collide.
@@ -286,7 +286,7 @@ namespace ProximityToolkit.Collision
                 {
                     proj.X = 0;
                 }
-                else if (p.X > plane.Width)
+                else if (p.X > 1)
                 {
                     proj.X = 1;
                 }
@@ -295,7 +295,7 @@ namespace ProximityToolkit.Collision
                 {
                     proj.Y = 0;
                 }
-                else if (p.Y > plane.Height)
+                else if (p.Y > 1)
                 {
                     proj.Y = 1;
                 }
@@ -394,7 +394,7 @@ namespace ProximityToolkit.Collision
                 {
                     proj.X = 0;
                 }
-                else if (p.X > box.Width)
+                else if (p.X > 1)
                 {
                     proj.X = 1;
                 }
@@ -403,7 +403,7 @@ namespace ProximityToolkit.Collision
                 {
                     proj.Y = 0;
                 }
-                else if (p.Y > box.Height)
+                else if (p.Y > 1)
                 {
                     proj.Y = 1;
                 }
@@ -412,7 +412,7 @@ namespace ProximityToolkit.Collision
                 {
                     proj.Z = 0;
                 }
-                else if (p.Z > box.Length)
+                else if (p.Z > 1)
                 {
                     proj.Z = 1;
                 }
@@ -531,9 +531,9 @@ namespace ProximityToolkit.Collision
             distance = plinedetails.distance;
             nearestpoint = plinedetails.NearestPoint;
             Vector3 proj = plane.ToPlane(plinedetails.NearestPoint);
-            // The line hits the square if its plane crossing lies inside the footprint, or if the
-            // line lies in the plane (IntersectVolume is then the line itself).
-            collides = (proj.X >= 0 && proj.X <= plane.Width && proj.Y >= 0 && proj.Y <= plane.Height) || plinedetails.IntersectVolume is Line;
+            // The line hits the square if it crosses the plane inside the footprint (0..1 along
+            // each edge), or if the line lies in the plane (IntersectVolume is then the line itself).
+            collides = plinedetails.Collides && ((proj.X >= 0 && proj.X <= 1 && proj.Y >= 0 && proj.Y <= 1) || plinedetails.IntersectVolume is Line);
             if (collides)
             {
                 intersectpoint = plinedetails.IntersectPoint;
@@ -556,12 +556,13 @@ namespace ProximityToolkit.Collision
                         }
                     }
 
-                    // An in-plane segment that crosses no edge lies wholly inside the square, so
-                    // the square contains it.
-                    if (line is LineSegment && il == 0)
+                    // An in-plane line that crosses no edge either misses the square or is a
+                    // segment that lies wholly inside it, so that the square contains it.
+                    if (il == 0)
                     {
-                        intersectvolume = line;
-                        contains = true;
+                        Vector3 start = plane.ToPlane(line.Location);
+                        collides = contains = line is LineSegment && start.X >= 0 && start.X <= 1 && start.Y >= 0 && start.Y <= 1;
+                        if (collides) intersectvolume = line;
                         return;
                     }
                     else if (line is LineSegment && il == 1)
@@ -569,7 +570,7 @@ namespace ProximityToolkit.Collision
                         // With one crossing, whichever segment end lies inside the square keeps
                         // the portion that overlaps.
                         Vector3 proj2 = plane.ToPlane(line.Location);
-                        if (proj2.X >= 0 && proj2.X <= plane.Width && proj2.Y >= 0 && proj2.Y <= plane.Height)
+                        if (proj2.X >= 0 && proj2.X <= 1 && proj2.Y >= 0 && proj2.Y <= 1)
                         {
                             intersectvolume = new LineSegment(null, line.Location, inters[0]);
                         }
@@ -670,8 +671,8 @@ namespace ProximityToolkit.Collision
             //find nearest terminus:
             Vector3 nearest = line.NearestPoint(sphere.Centroid);
             // Nearest surface point along the direction from the centre to the line's closest
-            // point, scaled into world size by the sphere basis. A positive gap between them means
-            // no contact.
+            // point, scaled into world size by the sphere basis. A line whose closest point lies
+            // outside the sphere has no contact.
             nearestpoint = sphere.Centroid + (sphere.Basis.Apply((nearest - sphere.Centroid).Normalized, true, false));
             distance = (nearestpoint - nearest).Magnitude;
 
@@ -681,7 +682,7 @@ namespace ProximityToolkit.Collision
                 intersectvolume = line;
                 return;
             }
-            if (distance > 0)
+            if (!sphere.Contains(nearest))
             {
                 collides = false; contains = false;
                 return;
@@ -771,6 +772,7 @@ namespace ProximityToolkit.Collision
 
             collides = true;
             nearestpoint = line.Location + line.Direction * inter;
+            intersectpoint = nearestpoint;
             distance = 0;
             // A zero discriminant means a tangent, so the overlap is a single point instead of a
             // chord segment.
@@ -1011,8 +1013,8 @@ namespace ProximityToolkit.Collision
         [System.ComponentModel.Description("Calculates the collision between two Sphere volumes.")]
         public void DetectCollision(Sphere sphere1, Sphere sphere2)
         {
-            Vector3 s1 = sphere1.Basis.Apply((sphere2.Centroid - sphere1.Centroid).Normalized);
-            Vector3 s2 = sphere2.Basis.Apply((sphere1.Centroid - sphere2.Centroid).Normalized);
+            Vector3 s1 = sphere1.Basis.Apply((sphere2.Centroid - sphere1.Centroid).Normalized, true, false);
+            Vector3 s2 = sphere2.Basis.Apply((sphere1.Centroid - sphere2.Centroid).Normalized, true, false);
             Vector3 diff = (sphere2.Centroid - sphere1.Centroid);
             distance = diff.Magnitude;
             collides = distance <= (s1.Magnitude + s2.Magnitude);
@@ -1023,7 +1025,7 @@ namespace ProximityToolkit.Collision
             }
             // One sphere contains the other when its radius reaches the centre distance plus the
             // other's radius. Radii are measured along the centre line.
-            contains = (s1.Magnitude*2) >= (distance + s2.Magnitude*2) || ( s2.Magnitude*2) >= (distance + s1.Magnitude * 2);
+            contains = s1.Magnitude >= (distance + s2.Magnitude) || s2.Magnitude >= (distance + s1.Magnitude);
         }
 
         /// <summary>

@@ -284,8 +284,8 @@ namespace ProximityToolkit.Collision {
         public bool Contains(Vector3 point) {
             // transform the point into ellipsoid coordinates
             var relative = basis.Inverse.Apply(point);
-            // see if it is within the canonical sphere volume
-            return (relative - Centroid).Magnitude <= 1.0;
+            // see if it is within the canonical sphere volume, which the inverse puts at the origin
+            return relative.Magnitude <= 1.0;
         }
 
         /// <summary>

@@ -73,19 +73,19 @@ namespace ViconInputModule.Data {
       get { return this.subject; }
     }
 
-    internal ViconDataSet<ViconMarker> markers = new ViconDataSet<ViconMarker>();
+    internal DataSet<ViconMarker> markers = new DataSet<ViconMarker>();
 
     /// <summary>Returns the collection of markers that compose the segment.</summary>
     [Description("Returns the list of ViconMarkers that belong to this segment.")]
-    public ViconDataSet<ViconMarker> Markers {
+    public DataSet<ViconMarker> Markers {
       get { return this.markers; }
     }
 
-    internal ViconDataSet<ViconPointer> pointers = new ViconDataSet<ViconPointer>();
+    internal DataSet<ViconPointer> pointers = new DataSet<ViconPointer>();
 
     /// <summary>Returns the ViconPointer collection belonging to this subject.</summary>
     [Description("Returns a collection of ViconPointer objects which represents all pointers within the subject.")]
-    public ViconDataSet<ViconPointer> Pointers {
+    public DataSet<ViconPointer> Pointers {
       get { return this.pointers; }
     }
 

@@ -24,9 +24,9 @@ namespace ViconInputModule.Data {
 
     internal string name = "";
 
-    private ViconDataSet<ViconMarker> markers = new ViconDataSet<ViconMarker>();
-    private ViconDataSet<ViconSegment> segments = new ViconDataSet<ViconSegment>();
-    private ViconDataSet<ViconJoint> joints = new ViconDataSet<ViconJoint>();
+    private DataSet<ViconMarker> markers = new DataSet<ViconMarker>();
+    private DataSet<ViconSegment> segments = new DataSet<ViconSegment>();
+    private DataSet<ViconJoint> joints = new DataSet<ViconJoint>();
 
     internal List<ViconStick> sticks = new List<ViconStick>();
 
@@ -59,19 +59,19 @@ namespace ViconInputModule.Data {
 
     /// <summary>Gets a collection of markers grouped by segment. </summary>
     [Description("Gets a collection of ViconMarker objects which represent all markers within the subject.")]
-    public ViconDataSet<ViconMarker> Markers {
+    public DataSet<ViconMarker> Markers {
       get { return this.markers; }
     }
 
     /// <summary>Gets a list of segment names available in the skeleton.</summary>
     [Description("Gets a collection of ViconSegment objects which represents all segments within the subject.")]
-    public ViconDataSet<ViconSegment> Segments {
+    public DataSet<ViconSegment> Segments {
       get { return this.segments; }
     }
 
     /// <summary>Gets a list of joint names available in the skeleton.</summary>
     [Description("Gets a collection of ViconJoint objects which represents all joints within the subject.")]
-    public ViconDataSet<ViconJoint> Joints {
+    public DataSet<ViconJoint> Joints {
       get { return this.joints; }
     }
 

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 
-using ProximityToolkit;
-
-namespace ViconInputModule.Data {
+namespace ProximityToolkit {
   /// <summary>Stores a collection of Vicon data.</summary>
   [Description("Storage structure for Vicon data.")]
-  public class ViconDataSet<T> : System.Collections.Generic.IEnumerable<T> {
+  public class DataSet<T> : System.Collections.Generic.IEnumerable<T> {
     /// <summary>
     /// The dictionary gives lookup by key and the list keeps insertion order for index access and
     /// enumeration; add and remove keep both in step.
@@ -17,7 +15,7 @@ namespace ViconInputModule.Data {
 
     /// <summary>Adds an item to the collection.</summary>
     [Description("Adds an item to the collection.")]
-    internal void AddItem(string key, T newitem) {
+    public void AddItem(string key, T newitem) {
       // A duplicate key throws here before the list is touched, so the two stores stay matched.
       dItems.Add(key, newitem);
       lItems.Add(newitem);
@@ -25,7 +23,7 @@ namespace ViconInputModule.Data {
 
     /// <summary>Removes an item from the collection.</summary>
     [Description("Removes an item from the collection.")]
-    internal void RemoveItem(string key, T olditem) {
+    public void RemoveItem(string key, T olditem) {
       dItems.Remove(key);
       lItems.Remove(olditem);
     }
@@ -60,6 +58,17 @@ namespace ViconInputModule.Data {
     [Description("Gets the index of the given item.")]
     public int IndexOf(T item) {
       return lItems.IndexOf(item);
+    }
+
+    /// <summary>Gets the items in insertion order, as a copy.</summary>
+    public List<T> GetList() {
+      return new List<T>(lItems);
+    }
+
+    /// <summary>Removes every item.</summary>
+    public void Clear() {
+      dItems.Clear();
+      lItems.Clear();
     }
 
     /// <summary>Gets whether the specified key exists.</summary>
