@@ -5,6 +5,7 @@ using System.ComponentModel;
 using ProximityToolkit.Collision;
 using ProximityToolkit.Visualization;
 using ProximityToolkit.Presence;
+using Point = System.Drawing.Point;
 
 namespace ProximityToolkit
 {
@@ -42,6 +43,7 @@ namespace ProximityToolkit
       }
       
       // Touching if it points at the presence and is within the touch distance
+      collides = coldet.Collides;
       istouching = PointsAt && coldet.Distance <= di.TouchDistance;
 
       // If we're dealing with a display plane that collides
@@ -62,7 +64,7 @@ namespace ProximityToolkit
         
         // The dot product is not clamped before Acos, so rounding that pushes it slightly above 1
         // gives NaN.
-        angle = new Angle(Math.Acos(diris.DotProduct(diri)), AngleUnit.Radians);
+        angle = new Angle(Math.Acos(diris.Normalized.DotProduct(diri)), AngleUnit.Radians);
 
         // Calculate the screen-relative coordinates
         this.localcoords = plane.Plane.ToPlane(coldet.NearestPoint);
@@ -80,11 +82,12 @@ namespace ProximityToolkit
         }
         else
         {
-          // Local coordinates run from 0 to 1 across the plane and are scaled to pixels,
-          // truncating toward zero; for example 0.5 on a 1920 px wide display gives x = 960.
+          // Local coordinates run from 0 to 1 across the plane and are scaled to the display's
+          // pixels, truncating toward zero; for example 0.5 on a 1920 px wide display at x = 0
+          // gives x = 960.
           this.screencoords = new Point(
-            (int)(this.localcoords.Value.X * plane.DisplayBounds.Width),
-            (int)(this.localcoords.Value.Y * plane.DisplayBounds.Height));
+            plane.DisplayBounds.X + (int)(this.localcoords.Value.X * plane.DisplayBounds.Width),
+            plane.DisplayBounds.Y + (int)(this.localcoords.Value.Y * plane.DisplayBounds.Height));
         }
       }
     }

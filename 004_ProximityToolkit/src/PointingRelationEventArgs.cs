@@ -124,9 +124,8 @@ namespace ProximityToolkit
     [Description("Checks whether a pointer name exists.")]
     public bool ContainsKey(string key)
     {
-      // This lookup does not lowercase, so a name with capitals returns false even though the
-      // string indexer finds it.
-      return dEntries.ContainsKey(key);
+      // Keys are stored lowercased, so the name is lowercased as in the string indexer.
+      return dEntries.ContainsKey(key.ToLower());
     }
     
     #endregion

@@ -4,6 +4,8 @@ using System.Windows.Forms;
 
 namespace ProximityToolkit.Module
 {
+    public delegate void ModuleTaskHandler(ModuleTask task);
+
     /// <summary>
     /// Base class for user task interfaces.
     /// </summary>

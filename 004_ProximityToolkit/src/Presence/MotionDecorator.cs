@@ -24,6 +24,16 @@ namespace ProximityToolkit.Presence
             accelerationhist.Depth = 3;
         }
 
+        [Description("Gets the location of the presence, from its location decorator.")]
+        public Vector3 Location
+        {
+            get
+            {
+                TrackedPresence p = parent as TrackedPresence;
+                return p == null ? Matrix.GetTranslation(GlobalTransform) : ((LocationDecorator)p.GetDecorator(typeof(LocationDecorator))).Location;
+            }
+        }
+
         [Description("Gets or sets the velocity vector representative of the presence.")]
         public Vector3 Velocity
         {

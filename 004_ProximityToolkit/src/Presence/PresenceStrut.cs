@@ -5,7 +5,6 @@ using System.ComponentModel;
 using MathNet.Numerics.LinearAlgebra;
 using MathNet.Numerics.LinearAlgebra.Double;
 using ProximityToolkit.Collision;
-using ProximityToolkit.Proxemics;
 using ProximityToolkit.Visualization;
 
 namespace ProximityToolkit.Presence

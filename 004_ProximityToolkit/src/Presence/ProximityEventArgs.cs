@@ -84,16 +84,14 @@ namespace ProximityToolkit.Presence
                     (ob = pair.B.GetRelationInterface("ICollidible")) != null)
                 {
                     pointing = new PointingEventArgs((IDirectable)oa, (ICollidible)ob);
-                    // Pointing sets the Direction flag, not Pointing, so Relation can report
-                    // Direction even when no DirectionEventArgs exists.
-                    delrel |= RelationType.Direction;
+                    delrel |= RelationType.Pointing;
                 }
                 else if ((oa = pair.A.GetRelationInterface("ICollidible")) != null &&
                     (ob = pair.B.GetRelationInterface("IDirectable")) != null &&
                     !(pair.B is IFixed))
                 {
                     pointing = new PointingEventArgs((IDirectable)ob, (ICollidible)oa);
-                    delrel |= RelationType.Direction;
+                    delrel |= RelationType.Pointing;
                 }
             }
 

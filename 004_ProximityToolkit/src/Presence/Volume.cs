@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using MathNet.Numerics.LinearAlgebra;
-using MathNet.Numerics.LinearAlgebra.Generic;
 
 namespace ProximityToolkit.Presence
 {

@@ -4,11 +4,22 @@ using System.Linq;
 
 namespace ProximityToolkit.Module
 {
+	public delegate void ProblemFixedHandler( ModuleRequest request );
+	public delegate void DependencyChangedHandler( ModuleRequest request );
+	public delegate void TaskRequestedHandler( ModuleRequest request );
+
+	public enum ModuleRequestSeverity
+	{
+		Standard,
+		Request,
+		Problem
+	}
+
 	/// <summary>
 	/// A setup problem that stays open while other unfinished problems it depends on are listed,
 	/// and drops each one from its list as soon as that one signals Fixed.
 	/// </summary>
-	public abstract class ModuleProblem : IDisposable
+	public abstract class ModuleRequest : IDisposable
 	{
 		public event ProblemFixedHandler Fixed;
 		public event DependencyChangedHandler DependencyChanged;
@@ -16,12 +27,12 @@ namespace ProximityToolkit.Module
 		private ProximityInputModule parent = null;
 		private string label = "";
 		private string description = "";
-		private ModuleProblemSeverity severity = ModuleProblemSeverity.Minor;
+		private ModuleRequestSeverity severity = ModuleRequestSeverity.Standard;
 		private bool iscomplete = false;
 		private object tag = null;
-		private List<ModuleProblem> dependencies = new List<ModuleProblem>();
+		private List<ModuleRequest> dependencies = new List<ModuleRequest>();
 
-		public ModuleProblem( ProximityInputModule parent, string label, string description, ModuleProblemSeverity severity )
+		public ModuleRequest( ProximityInputModule parent, string label, string description, ModuleRequestSeverity severity )
 		{
 			this.parent = parent;
 			this.label = label;
@@ -29,7 +40,7 @@ namespace ProximityToolkit.Module
 			this.severity = severity;
 		}
 
-		public ModuleProblem( ProximityInputModule parent, string label, string description, ModuleProblemSeverity severity, ModuleProblem dependency ) 
+		public ModuleRequest( ProximityInputModule parent, string label, string description, ModuleRequestSeverity severity, ModuleRequest dependency ) 
 		{
 			this.parent = parent;
 			this.label = label;
@@ -38,14 +49,14 @@ namespace ProximityToolkit.Module
 			AddDependency( dependency );
 		}
 
-		public ModuleProblem( ProximityInputModule parent, string label, string description, ModuleProblemSeverity severity, ModuleProblem[] dependencies ) 
+		public ModuleRequest( ProximityInputModule parent, string label, string description, ModuleRequestSeverity severity, ModuleRequest[] dependencies ) 
 		{
 			this.parent = parent;
 			this.label = label;
 			this.description = description;
 			this.severity = severity;
 
-			foreach( ModuleProblem dependency in dependencies )
+			foreach( ModuleRequest dependency in dependencies )
 				AddDependency( dependency );
 		}
 
@@ -68,7 +79,7 @@ namespace ProximityToolkit.Module
 		{
 			get { return dependencies.Count > 0; }
 		}
-		public IEnumerable<ModuleProblem> Dependencies 
+		public IEnumerable<ModuleRequest> Dependencies 
 		{
 			get { return dependencies; }
 		}
@@ -84,7 +95,7 @@ namespace ProximityToolkit.Module
 		{
 			get { return description; }
 		}
-		public ModuleProblemSeverity Severity 
+		public ModuleRequestSeverity Severity 
 		{
 			get { return severity; }
 		}
@@ -96,8 +107,9 @@ namespace ProximityToolkit.Module
 
 		protected void SignalCompleted( ) 
 		{
-			// Fires Fixed once per call, so repeated calls notify again; nothing in this class
-			// sets iscomplete.
+			// Marks the request complete, then fires Fixed once per call, so repeated calls notify
+			// again.
+			iscomplete = true;
 			if( Fixed != null ) Fixed( this );
 		}
 
@@ -110,7 +122,7 @@ namespace ProximityToolkit.Module
 		{
 		}
 
-		public void AddDependency( ModuleProblem dependency ) 
+		public void AddDependency( ModuleRequest dependency ) 
 		{
 			// Null, already complete and duplicate dependencies are ignored, so each dependency
 			// holds at most one handler from this problem.
@@ -122,7 +134,7 @@ namespace ProximityToolkit.Module
 			}
 		}
 
-		public void RemoveDependency( ModuleProblem dependency ) 
+		public void RemoveDependency( ModuleRequest dependency ) 
 		{
 			if( dependency != null ) 
 			{
@@ -135,7 +147,7 @@ namespace ProximityToolkit.Module
 			}
 		}
 
-		private void dependency_Completed( ModuleProblem problem ) 
+		private void dependency_Completed( ModuleRequest problem ) 
 		{
 			// Runs inside the dependency's Fixed event, which changes that event's handler list
 			// while it is being raised; the invocation already running is unaffected.
