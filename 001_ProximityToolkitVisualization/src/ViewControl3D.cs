@@ -169,7 +169,9 @@ namespace ProximityToolkit.Visualization
         /// </summary>
         private void tmrRefresh_Tick(object sender, EventArgs e)
         {
-            this.Invalidate();
+            // Mended: Invalidate() left out the docked GL view, which paints the frame, so the
+            // timer never redrew it; true invalidates the children too.
+            this.Invalidate(true);
             this.Update();
         }
 
@@ -241,9 +243,11 @@ namespace ProximityToolkit.Visualization
         {
             if (this.isdragging && this.renderer != null)
             {
-                // One pixel of movement is one degree. Incline is clamped to [-90, 90] and azimuth
-                // is unbounded. Example: starting at 60°, dragging 40 px down gives 90, not 100.
-                this.renderer.ViewIncline = new Angle(Math.Min(90.0, Math.Max(-90.0,
+                // One pixel of movement is one degree. Incline is clamped to [-89, 89] and azimuth
+                // is unbounded. Example: starting at 60°, dragging 40 px down gives 89, not 100.
+                // Mended: the clamp was [-90, 90]; at ±90° the eye looks along the up vector, which
+                // leaves gluLookAt without a sideways direction and the view flips or vanishes.
+                this.renderer.ViewIncline = new Angle(Math.Min(89.0, Math.Max(-89.0,
                     this.oincline.GetValue(AngleUnit.Degrees) + (e.Location.Y - this.clickpt.Y))), AngleUnit.Degrees);
                 this.renderer.ViewAzimuth = new Angle(
                     this.oazimuth.GetValue(AngleUnit.Degrees) - (e.Location.X - this.clickpt.X), AngleUnit.Degrees);

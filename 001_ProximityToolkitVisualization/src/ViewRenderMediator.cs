@@ -68,11 +68,13 @@ namespace ProximityToolkit.Visualization
 
         /// <summary>
         /// The point (zoomdist, 0, 0) is turned by incline about Z and then by azimuth about Y,
-        /// which puts the eye zoomdist away from the origin.
+        /// which puts the eye zoomdist away from the centre.
         /// </summary>
         private void CalculateEyePosition()
         {
-            this.eyepos = (Matrix.RotateY(this.azimuth) *
+            // Mended: the eye orbited the origin while Render looks at the centre, so a moved
+            // centre was seen from an eye that did not circle it, at a distance other than zoom.
+            this.eyepos = this.centre + (Matrix.RotateY(this.azimuth) *
                 Matrix.RotateZ(this.incline) * new Vector3(this.zoomdist, 0, 0).ToMatrix()).ToVector3();
             return;
         }
@@ -84,8 +86,12 @@ namespace ProximityToolkit.Visualization
             get { return this.centre; }
             set
             {
-                // Raises PerspectiveChanged but leaves the cached eye position as it is.
-                this.centre = value;
+                // Mended: the eye now moves with the centre (it was left where it was).
+                lock (this)
+                {
+                    this.centre = value;
+                    this.CalculateEyePosition();
+                }
                 if (this.PerspectiveChanged != null)
                     this.PerspectiveChanged(this);
             }
@@ -454,6 +460,12 @@ namespace ProximityToolkit.Visualization
             OpenGL.glLineWidth(width);
             GLUT.glutWireSphere(radius, slices, stacks);
             this.PopMatrix();
+        }
+
+        // The bare wire sphere of IRenderMediator: it keeps the colour and matrix the caller set.
+        public void DrawSphere(float radius, int slices, int stacks)
+        {
+            GLUT.glutWireSphere(radius, slices, stacks);
         }
 
         public void DrawSphere(System.Single radius, System.Single width, Color color, Vector3 centre)
