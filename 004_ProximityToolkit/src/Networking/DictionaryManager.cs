@@ -122,6 +122,8 @@ namespace ProximityToolkit.Networking {
 			get { return sd[path]; }
 			set { sd[path] = value; }
 		}
+		[Description("Gets the shared dictionary this manager owns.")]
+		public SharedDictionary Dictionary { get { return sd; } }
 		[Description("Gets the dictionary instance ID.")]
 		public Guid ConnectionID { get { return sd.Connection.Id; } }
 		[Description("Gets the count of connected clients.")]
@@ -208,6 +210,9 @@ namespace ProximityToolkit.Networking {
 			hasthroughput = false;
 			connected = false;
 			connecting = false;
+			// Mended: a stop during a retry left this set, so IsRetrying and IsConnecting stayed
+			// true after the link was closed.
+			reconnecting = false;
 			switch (sd.Status) {
 				//if its already closed, we're disconnected
 				case ConnectionStatus.Closed:
@@ -311,6 +316,12 @@ namespace ProximityToolkit.Networking {
 		#region Dictionary Event Handlers
 		private void sd_Connected(object sender, EventArgs e) {
 			Console.WriteLine(this.GetType().Name + " :: Connected");
+			// Mended: Stop() while opening only sets disconnecting and promises to close the link
+			// once it is established, but nothing did, so the link stayed open after the stop.
+			if (disconnecting) {
+				sd.Close(false);
+				return;
+			}
 			// The first successful open raises Connected; an open that ends a retry raises
 			// Reconnected instead.
 			if (connecting && !connected) {
@@ -318,7 +329,11 @@ namespace ProximityToolkit.Networking {
 				connecting = false;
 				if (Connected != null) { Connected(this, connip.ToString(), connport); }
 			} else if (reconnecting) {
-				reconnected = true;
+				// Mended: this set reconnected, which nothing cleared, so IsConnected stayed true
+				// after Stop (and the endpoint setters threw), and a second loss after a
+				// reconnect matched no branch of sd_Disconnected (no retry, no event). A
+				// re-established link is connected again, like the first one.
+				connected = true;
 				reconnecting = false;
 				if (Reconnected != null) { Reconnected(this, new EventArgs()); }
 			}

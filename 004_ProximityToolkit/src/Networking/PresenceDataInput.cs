@@ -104,8 +104,7 @@ namespace ProximityToolkit.Networking
 		/// <returns>The data at the specified key.</returns>
 		public object this[string key] 
 		{
-			// Keys are lowercased here but not in ContainsKey, so the two can disagree on keys
-			// that contain capitals.
+			// Keys are lowercased here and in ContainsKey.
 			get { if( map.ContainsKey( key.ToLower( ) ) ) return map[key.ToLower( )]; else return null; }
 		}
 
@@ -129,7 +128,10 @@ namespace ProximityToolkit.Networking
 			//Handle all subs that already exist
 			foreach( SharedDictionary.Entry entry in dictman.Dictionary.GetEntries( pattern ) ) 
 			{
-				if( entry.Value is Map )
+				// Mended (here and in sub_Notified): any matching entry holding a Map replaced this
+				// node's map, and with the pattern "root/?" those are the children's Maps, so the
+				// indexer read a child's attributes. Only the node's own key sets its map.
+				if( entry.Path == root && entry.Value is Map )
 					map = ( Map )entry.Value;
 				SubscriptionEventArgs e = new SubscriptionEventArgs( entry, entry.Value, SubscriptionNotification.OnCreate, null, dictman.Dictionary.Connection.Id );
 				// Runs inside the constructor, so only the handler passed in is attached at this
@@ -146,7 +148,9 @@ namespace ProximityToolkit.Networking
 		/// </summary>
 		public bool ContainsKey( string key ) 
 		{
-			return map.ContainsKey( key );
+			// Mended: the indexer looks keys up lower-cased but this did not, so ContainsKey("Name")
+			// was false while this["Name"] found the value.
+			return map.ContainsKey( key.ToLower( ) );
 		}
 
 		/// <summary>
@@ -212,7 +216,7 @@ namespace ProximityToolkit.Networking
 			}
 
 
-			if( e.Value is Map )
+			if( e.Path == root && e.Value is Map )
 				map = ( Map )e.Value;
 			if( Notified != null ) Notified( this, e );
 		}

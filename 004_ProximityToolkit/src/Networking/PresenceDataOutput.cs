@@ -38,9 +38,14 @@ namespace ProximityToolkit.Networking
         public void Dispose()
         {
             // Remove all associations from the dictionary.
-            if (DictionaryManager != null)
-                foreach (DataAttribute dat in atts.Values)
-                    DictionaryManager.Dictionary.Remove(Path + "/" + dat.Key);
+            // Mended: this removed Path + "/" + attribute keys, which are never written (the
+            // attributes live in the one Map at Path), so the node's own key stayed behind.
+            DictionaryManager dm = DictionaryManager;
+            if (dm != null)
+            {
+                dm.RemoveKey(Path + "/*");
+                dm.RemoveKey(Path);
+            }
             atts.Clear();
 
             if (parent != null)
@@ -136,7 +141,13 @@ namespace ProximityToolkit.Networking
                 if (sub.Parent == this) sub.SetParent(null);
                 DictionaryManager dm = DictionaryManager;
                 // Removes the child's whole subtree with a wildcard pattern under its path.
-                if (dm != null) dm.Dictionary.Remove(subPath + "/*");
+                // Mended: "/*" matches only the keys below subPath, so the child's own Map stayed
+                // in the dictionary; it is removed too, after its subtree.
+                if (dm != null)
+                {
+                    dm.RemoveKey(subPath + "/*");
+                    dm.RemoveKey(subPath);
+                }
             }
         }
         internal void SetParent(PresenceDataOutput parent) { this.parent = parent; }
@@ -158,9 +169,9 @@ namespace ProximityToolkit.Networking
         public void Flush()
         {
             DictionaryManager dmc = DictionaryManager;
-            // Throws if no manager is set here or on any ancestor; nothing is written and no flags
-            // are cleared while disconnected.
-            if (dmc.IsConnected == false) return;
+            // Nothing is written and no flags are cleared while disconnected.
+            // Mended: with no manager here or on any ancestor this threw a NullReferenceException.
+            if (dmc == null || dmc.IsConnected == false) return;
 
             lock (DataLock)
             {
@@ -177,7 +188,11 @@ namespace ProximityToolkit.Networking
                         map.Add(datc.Key, datc.Value);
                         datc.Flushed();
                     }
-                    dmc.Dictionary.Add(Path, map);
+                    // Mended (here and below, and for removals): the writes went straight to
+                    // Dictionary, so a recording session never saw live presence data, playback
+                    // was overwritten by it and OverflowMode did not throttle it. They go through
+                    // the manager now.
+                    dmc.AddKey(Path, map);
                     System.Console.WriteLine("Add: " + Path);
                     added = true;
                 }
@@ -191,7 +206,7 @@ namespace ProximityToolkit.Networking
                         map[datc.Key] = datc.Value;
                         datc.Flushed();
                     }
-                    dmc.Dictionary.Add(Path, map);
+                    dmc.UpdateKey(Path, map);
                 }
 
                 // The one-millisecond pause after each node's write spaces out successive
