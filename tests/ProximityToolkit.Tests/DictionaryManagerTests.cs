@@ -12,8 +12,8 @@ namespace ProximityToolkit.Tests
         public void AClientGetsTheHostsKeysAfterConnectedAndEveryWriteAfterThat()
         {
             int port = Net.FreePort();
-            using (TestConnection host = new TestConnection(true))
-            using (TestConnection client = new TestConnection(false))
+            using (ProximityServerConnection host = new ProximityServerConnection())
+            using (ProximityClientConnection client = new ProximityClientConnection())
             {
                 Log hostLog = new Log(), clientLog = new Log();
                 host.ClientsChanged += (s, e) => hostLog.Add("clients " + host.ConnectedCount);
@@ -48,7 +48,7 @@ namespace ProximityToolkit.Tests
         [Fact]
         public void NoHostMeansConnectionRefused()
         {
-            using (TestConnection client = new TestConnection(false))
+            using (ProximityClientConnection client = new ProximityClientConnection())
             {
                 Log log = new Log();
                 client.ConnectionRefused += (s, e) => log.Add("refused");
@@ -63,8 +63,8 @@ namespace ProximityToolkit.Tests
         public void ALostHostIsRetriedAndEachLossAndReturnIsReported()
         {
             int port = Net.FreePort();
-            using (TestConnection host = new TestConnection(true))
-            using (TestConnection client = new TestConnection(false))
+            using (ProximityServerConnection host = new ProximityServerConnection())
+            using (ProximityClientConnection client = new ProximityClientConnection())
             {
                 Log log = new Log();
                 client.ConnectionLost += (s, e) => log.Add("lost");
@@ -99,8 +99,8 @@ namespace ProximityToolkit.Tests
         public void AStopWhileOpeningClosesTheLink()
         {
             int port = Net.FreePort();
-            using (TestConnection host = new TestConnection(true))
-            using (TestConnection client = new TestConnection(false))
+            using (ProximityServerConnection host = new ProximityServerConnection())
+            using (ProximityClientConnection client = new ProximityClientConnection())
             {
                 host.Start(Net.Ip, port, true);
                 client.Start(Net.Ip, port, false);

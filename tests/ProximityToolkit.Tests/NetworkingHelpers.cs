@@ -10,12 +10,6 @@ using ProximityToolkit.Networking;
 
 namespace ProximityToolkit.Tests
 {
-    /// <summary>A DictionaryManager as the server's and clients' connections make one: host or client.</summary>
-    internal class TestConnection : DictionaryManager
-    {
-        public TestConnection(bool host) { sd.IsHost = host; }
-    }
-
     internal static class Net
     {
         public const string Ip = "127.0.0.1";

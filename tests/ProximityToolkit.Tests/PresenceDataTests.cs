@@ -13,7 +13,7 @@ namespace ProximityToolkit.Tests
         [Fact]
         public void AnOutputTreeIsPublishedRecordedAndRemovedNodeByNode()
         {
-            using (TestConnection dm = new TestConnection(true))
+            using (ProximityServerConnection dm = new ProximityServerConnection())
             {
                 dm.Start(Net.Ip, Net.FreePort(), true);
                 PresenceDataOutput root = new PresenceDataOutput(typeof(Space), "space_room", o => o["width"] = 3);
@@ -42,7 +42,7 @@ namespace ProximityToolkit.Tests
         [Fact]
         public void AnInputNodeReadsItsOwnAttributesNotAChildsOnes()
         {
-            using (TestConnection dm = new TestConnection(true))
+            using (ProximityServerConnection dm = new ProximityServerConnection())
             {
                 Map space = new Map(); space.Add("id", "Space");
                 Map pen = new Map(); pen.Add("id", "Thing"); pen.Add("location", 1.5);

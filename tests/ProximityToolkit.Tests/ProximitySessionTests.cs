@@ -36,7 +36,7 @@ namespace ProximityToolkit.Tests
             string file = Path.Combine(Path.GetTempPath(), "session-" + Guid.NewGuid().ToString("N") + ".dat");
             try
             {
-                using (TestConnection recorder = new TestConnection(true))
+                using (ProximityServerConnection recorder = new ProximityServerConnection())
                 {
                     Record(recorder);
                     Assert.Equal(5, recorder.Session.EntryCount);
@@ -44,7 +44,7 @@ namespace ProximityToolkit.Tests
                     recorder.Session.SaveToFile(new FileInfo(file));
                 }
 
-                using (TestConnection player = new TestConnection(true))
+                using (ProximityServerConnection player = new ProximityServerConnection())
                 {
                     Assert.False(player.Session.LoadFromFile(new FileInfo(file + ".missing")));
                     Assert.True(player.Session.LoadFromFile(new FileInfo(file)));
@@ -85,7 +85,7 @@ namespace ProximityToolkit.Tests
         [Fact]
         public void PlaybackLoopsUntilEndedAndClearDropsTheRecording()
         {
-            using (TestConnection dm = new TestConnection(true))
+            using (ProximityServerConnection dm = new ProximityServerConnection())
             {
                 Record(dm);
                 Log log = new Log();
@@ -112,7 +112,7 @@ namespace ProximityToolkit.Tests
         [Fact]
         public void WhilePlayingLiveWritesAreNotAppliedAndRecordingResumesAfterTheEnd()
         {
-            using (TestConnection dm = new TestConnection(true))
+            using (ProximityServerConnection dm = new ProximityServerConnection())
             {
                 Record(dm);
                 TimeSpan length = dm.Session.LatestIndex;

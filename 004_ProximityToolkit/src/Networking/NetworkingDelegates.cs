@@ -1,10 +1,10 @@
 using GroupLab.Networking;
+using ProximityToolkit.Presence;
 
 namespace ProximityToolkit.Networking
 {
     // Delegates the networking classes and their callers use (shapes fixed by DictionaryManager,
-    // PresenceDataInput/Output and 003 frmMain). ClientProximitySpaceHandler comes with
-    // ProximityClientConnection, since it carries a ProximitySpace.
+    // PresenceDataInput/Output, ProximityClientConnection and 003 frmMain).
 
     /// <summary>A link is up: a client reached ip:port, or a host listens on it.</summary>
     public delegate void DictionaryConnectedHandler(object sender, string ip, int port);
@@ -15,4 +15,7 @@ namespace ProximityToolkit.Networking
 
     /// <summary>One recorded write (or removal, with value null) replayed by a session.</summary>
     public delegate void SessionPlaybackHandler(ProximitySession session, string key, object value, bool removal);
+
+    /// <summary>A client's connection added or removed a space.</summary>
+    public delegate void ClientProximitySpaceHandler(ProximitySpace space);
 }

@@ -103,7 +103,8 @@ namespace ProximityToolkit.Networking {
 			string[] paths, segments;
 			//take the first path segment of the message
 			segments = path.Trim('/').Split(new char[] { '/' }, 2);
-			if (segments.Length >= 1) {
+			// A first segment without '_' names no space, and is left alone.
+			if (segments.Length >= 1 && segments[0].Contains("_")) {
 				//split it into two parts, "Space" and "Name(/IsObjectContainer)"
 				paths = segments[0].Split(new char[] { '_' }, 2);
 				string key = paths[1].ToLower();
@@ -114,6 +115,7 @@ namespace ProximityToolkit.Networking {
 					if (defaultspace != null && !defaultspace.IsEmbodied) {
 						defaultspace.SetName(paths[1]);
 						spaces.Add(key, defaultspace);
+						space = defaultspace;
 					}
 					//otherwise lets make a new one
 					else {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 
@@ -28,6 +29,11 @@ namespace ProximityToolkit.Presence
         [Description("Updates a display from its corners: top left, top right, bottom left and bottom right.")]
         public bool Update(DecoratorUpdateArgs args, string displayname, Vector3[] corners)
         {
+            return GetDisplay(displayname).Update(args.Confidence, args.IsVisible, args.IsAbsolute, corners);
+        }
+
+        private DisplayPlane GetDisplay(string displayname)
+        {
             DisplayPlane display = GetNode(displayname) as DisplayPlane;
             if (display == null)
             {
@@ -35,7 +41,19 @@ namespace ProximityToolkit.Presence
                 AddNode(display);
                 if (IsUpdating) display.BeginUpdate();
             }
-            return display.Update(args.Confidence, args.IsVisible, args.IsAbsolute, corners);
+            return display;
+        }
+
+        /// <summary>
+        /// On a client, a display that the decorator does not hold yet is added.
+        /// </summary>
+        protected override bool OnDispatchUnhandled(string key, object value, bool removed)
+        {
+            Type type;
+            string childname;
+            GetChildSegment(key, out type, out childname);
+            if (removed || type != typeof(DisplayPlane)) return false;
+            return GetDisplay(childname).DispatchUpdate(key, value, removed);
         }
 
         public override string ToString()

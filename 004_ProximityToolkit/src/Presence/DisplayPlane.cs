@@ -16,14 +16,15 @@ namespace ProximityToolkit.Presence
     [Description("A display surface in the space.")]
     public class DisplayPlane : PresenceBase, IFixed, ICollidible
     {
-        private Square plane;
+        private Square plane = new Square(null);
+        private Vector3 topleft, topright, bottomleft;
         private Screen screen = null;
         private Rectangle bounds = Rectangle.Empty;
 
         public DisplayPlane(IPresenceNode parent, string name)
             : base(parent, name, parent.IsProxy)
         {
-            plane = new Square(null, new Vector3(), new Vector3(1000, 0, 0), new Vector3(0, -1000, 0));
+            SetCorners(new Vector3(), new Vector3(1000, 0, 0), new Vector3(0, -1000, 0));
             isvisible = true;
         }
 
@@ -82,7 +83,15 @@ namespace ProximityToolkit.Presence
         [Description("Places the display by its corners: top left, top right and bottom left.")]
         public void SetCorners(Vector3 topleft, Vector3 topright, Vector3 bottomleft)
         {
+            this.topleft = topleft;
+            this.topright = topright;
+            this.bottomleft = bottomleft;
             plane.Set(topleft, topright - topleft, bottomleft - topleft);
+        }
+
+        protected override void OnReceive(GroupLab.Networking.Map m)
+        {
+            SetCorners(topleft, topright, bottomleft);
         }
 
         [Description("Updates the display from a data source, by its corners: top left, top right, bottom left and bottom right.")]
@@ -156,7 +165,7 @@ namespace ProximityToolkit.Presence
         {
             CheckModel(xe);
             Vector3 origin = ParseVector(xe["origin"].InnerText);
-            plane.Set(origin, ParseVector(xe["xaxis"].InnerText), ParseVector(xe["yaxis"].InnerText));
+            SetCorners(origin, origin + ParseVector(xe["xaxis"].InnerText), origin + ParseVector(xe["yaxis"].InnerText));
             string[] b = xe["bounds"].InnerText.Split(' ');
             bounds = new Rectangle(int.Parse(b[0]), int.Parse(b[1]), int.Parse(b[2]), int.Parse(b[3]));
             screen = null;

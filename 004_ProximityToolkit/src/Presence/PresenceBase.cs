@@ -19,9 +19,11 @@ namespace ProximityToolkit.Presence
         public event RenderHandler PostRender;
         public event PresenceHandler DataUpdating;
         public event PresenceHandler DataUpdated;
+        public event PresenceHandler EmbodimentChanged;
 
         protected Image icon = null;
         private bool renderenabled = true;
+        private bool isembodied = false;
 
         public PresenceBase(IPresenceNode parent, string name, bool isProxy)
             : base(parent, name, isProxy)
@@ -34,6 +36,24 @@ namespace ProximityToolkit.Presence
         {
             get { return renderenabled; }
             set { renderenabled = value; }
+        }
+
+        [Description("Gets whether the presence holds data from the shared dictionary, on a client.")]
+        public bool IsEmbodied
+        {
+            get { return isembodied; }
+        }
+
+        internal override void Received()
+        {
+            SetEmbodied(true);
+        }
+
+        protected void SetEmbodied(bool embodied)
+        {
+            if (isembodied == embodied) return;
+            isembodied = embodied;
+            if (EmbodimentChanged != null) EmbodimentChanged(this);
         }
 
         [Description("Gets the object implementing the named relation interface: this presence or the nearest node below it.")]
@@ -85,9 +105,12 @@ namespace ProximityToolkit.Presence
             if (DataUpdating != null) DataUpdating(this);
         }
 
+        /// <summary>
+        /// A client's mirror tells of an update only where a value came in.
+        /// </summary>
         internal override void RaiseUpdated()
         {
-            if (DataUpdated != null) DataUpdated(this);
+            if (DataUpdated != null && (!IsProxy || IsBranchModified)) DataUpdated(this);
         }
 
         /// <summary>
@@ -96,6 +119,7 @@ namespace ProximityToolkit.Presence
         public virtual void Dispose()
         {
             if (parent is PresenceNode) ((PresenceNode)parent).RemoveNode(this);
+            else Detach();
         }
 
         /// <summary>

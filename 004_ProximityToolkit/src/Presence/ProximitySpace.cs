@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Xml;
 
+using ProximityToolkit.Networking;
 using ProximityToolkit.Visualization;
 
 namespace ProximityToolkit.Presence
@@ -10,7 +11,9 @@ namespace ProximityToolkit.Presence
     /// <summary>
     /// The room: the root of the presence tree, holding the tracked presences, displays, volumes
     /// and capture devices, and the axes that orientations are measured against. Input modules
-    /// update it between BeginUpdate and EndUpdate.
+    /// update it between BeginUpdate and EndUpdate. The server's space is written to the shared
+    /// dictionary (AddToSD, Publish); a client's spaces are mirrors that take it in
+    /// (DispatchUpdate).
     /// </summary>
     [Description("The space that holds every presence.")]
     public class ProximitySpace : PresenceBase
@@ -44,6 +47,77 @@ namespace ProximityToolkit.Presence
             : base(null, "Room", false)
         {
             isvisible = true;
+        }
+
+        /// <summary>
+        /// A client's mirror of a space; the default one takes the name of the first space that
+        /// the dictionary holds.
+        /// </summary>
+        public ProximitySpace(DictionaryManager conn, bool isDefault)
+            : base(null, "Room", true)
+        {
+            isvisible = true;
+        }
+
+        /// <summary>A client's mirror of the named space.</summary>
+        public ProximitySpace(DictionaryManager conn, string name)
+            : base(null, name, true)
+        {
+            isvisible = true;
+            SetEmbodied(true);
+        }
+
+        public override void SetName(string name)
+        {
+            base.SetName(name);
+            SetEmbodied(true);
+        }
+
+        /// <summary>
+        /// Links the space to the shared dictionary: the server's space is written through the
+        /// manager from then on; a client's mirror is only read from it.
+        /// </summary>
+        public void AddToSD(DictionaryManager dm)
+        {
+            if (!IsProxy) Attach(null, dm);
+        }
+
+        [Description("Writes the values of the space that changed since the last call to the shared dictionary.")]
+        public void Publish()
+        {
+            Flush();
+        }
+
+        /// <summary>
+        /// Takes a change of the shared dictionary into the mirror, as one update of the space.
+        /// </summary>
+        public override bool DispatchUpdate(string key, object value, bool removed)
+        {
+            BeginUpdate();
+            try { return base.DispatchUpdate(key, value, removed); }
+            finally { EndUpdate(); }
+        }
+
+        protected override bool OnDispatchUnhandled(string key, object value, bool removed)
+        {
+            Type type;
+            string childname;
+            GetChildSegment(key, out type, out childname);
+            if (removed || type == null) return false;
+            PresenceBase child = null;
+            if (type == typeof(TrackedPresence)) child = GetPresence(childname);
+            else if (type == typeof(DisplayPlane)) child = GetDisplay(childname);
+            else if (type == typeof(Volume)) child = GetVolume(childname);
+            else if (type == typeof(CaptureDevice)) child = GetDevice(childname);
+            return child != null && child.DispatchUpdate(key, value, removed);
+        }
+
+        internal override void RemoveChild(PresenceNode child)
+        {
+            if (child is TrackedPresence) RemovePresence(child.Name);
+            else if (child is DisplayPlane) RemoveDisplay(child.Name);
+            else if (child is Volume) RemoveVolume(child.Name);
+            else if (child is CaptureDevice) RemoveDevice(child.Name);
         }
 
         public override string NodeType

@@ -80,5 +80,17 @@ namespace ProximityToolkit.Presence
         {
             get { return "presence"; }
         }
+
+        /// <summary>
+        /// On a client, a key below the presence that no decorator holds yet brings the decorator.
+        /// </summary>
+        protected override bool OnDispatchUnhandled(string key, object value, bool removed)
+        {
+            Type type;
+            string childname;
+            GetChildSegment(key, out type, out childname);
+            if (removed || type == null || !type.IsSubclassOf(typeof(DecoratorBase))) return false;
+            return ((PresenceNode)GetDecorator(type)).DispatchUpdate(key, value, removed);
+        }
     }
 }
