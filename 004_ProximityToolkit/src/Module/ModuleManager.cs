@@ -10,6 +10,13 @@ using System.Windows.Forms;
 
 namespace ProximityToolkit.Module
 {
+    public delegate void LoadProgressUpdatedHandler(int percent, string message);
+    public delegate void LoadFailedHandler(ModuleManager.Entry entry);
+    public delegate void LoadCompletedHandler();
+    public delegate void SettingUpdatedHandler(string name, string value);
+    public delegate object SettingRequestedHandler(string name);
+    public delegate void ModuleNotifyHandler(List<ModuleManager.Entry> entries);
+
     [Description("Manages interaction with Input Modules.")]
     public class ModuleManager : IDisposable
     {
@@ -40,13 +47,14 @@ namespace ProximityToolkit.Module
 
             internal Entry(string data)
             {
-                // Saved form is "path,size,LoadEnabled,NotifyModified,ticks" from ToString. Tokens
-                // 1 and 4 are never read, so size and time stay at zero and MinValue, and the
-                // entry reports IsModified for any existing file until FileInfo is set again.
+                // Saved form is "path,size,LoadEnabled,NotifyModified,ticks" from ToString. The
+                // saved size and time are what IsModified compares the file on disk with.
                 string[] tokens = data.Split(',');
                 // Undo the escaping done in ToString so that commas and pipes in a path survive
                 // the "," field split and the "|" list split.
                 fileinfo = new FileInfo(tokens[0].Replace("%2C", ",").Replace("%7C", "|"));
+                filesize = long.Parse(tokens[1]);
+                lastmodified = new DateTime(long.Parse(tokens[4]));
                 LoadEnabled = bool.Parse(tokens[2]);
                 NotifyModified = bool.Parse(tokens[3]);
                 isnew = false;
@@ -242,6 +250,10 @@ namespace ProximityToolkit.Module
                 return fileinfo.FullName.CompareTo(other.fileinfo.FullName);
             }
         }
+
+        private delegate void ThreadSafeControlCallDelegate(Control control, string member, object[] parameters);
+        private delegate void ThreadSafeObjectCallDelegate(Control synch, object obj, string member, object[] parameters);
+        private delegate void ThreadSafeComponentCallDelegate(Component component, string member, object[] parameters);
 
         private class WorkerProgress
         {
@@ -698,6 +710,10 @@ namespace ProximityToolkit.Module
                 else if (e.IsModified)
                     changedmodules.Add(e);
             }
+            // The files as found now are what the next start compares with, so a change is
+            // reported once.
+            foreach (Entry e in knownmodules)
+                if (!e.IsMissing) e.FileInfo = e.FileInfo;
             if (SettingUpdated != null)
                 SettingUpdated("KnownModules", ToString(knownmodules));
 

@@ -42,6 +42,7 @@ namespace ProximityToolkit.Presence
         private Vector3 absright = new Vector3(1, 0, 0);
         private Vector3 centre = new Vector3();
         private bool iscalibrating = false;
+        private DictionaryManager connection = null;
 
         public ProximitySpace()
             : base(null, "Room", false)
@@ -57,6 +58,7 @@ namespace ProximityToolkit.Presence
             : base(null, "Room", true)
         {
             isvisible = true;
+            connection = conn;
         }
 
         /// <summary>A client's mirror of the named space.</summary>
@@ -64,6 +66,7 @@ namespace ProximityToolkit.Presence
             : base(null, name, true)
         {
             isvisible = true;
+            connection = conn;
             SetEmbodied(true);
         }
 
@@ -79,7 +82,14 @@ namespace ProximityToolkit.Presence
         /// </summary>
         public void AddToSD(DictionaryManager dm)
         {
+            connection = dm;
             if (!IsProxy) Attach(null, dm);
+        }
+
+        [Description("Gets the connection to the shared dictionary, or null.")]
+        public DictionaryManager Connection
+        {
+            get { return connection; }
         }
 
         [Description("Writes the values of the space that changed since the last call to the shared dictionary.")]
