@@ -21,11 +21,14 @@ public class FolderModule : ProximityInputModule {
     public FolderModule() { id = new System.Guid(""5d6a1b2c-0000-4000-8000-000000000001""); }
     public override string FriendlyName { get { return ""Folder""; } }
     protected override void OnInitialize() { DefineSetting(""step"", ""1""); }
-    protected override void OnBegin() { Settings[""begun""] = ""yes""; }
+    protected override void OnBegin() { Settings[""begun""] = ""yes""; RaiseRequest(new Setup(this)); }
     protected override void OnUpdate(ProximitySpace space) {
         LocationDecorator loc = (LocationDecorator)space.GetPresence(""Walker"").GetDecorator(typeof(LocationDecorator));
         loc.Update(new DecoratorUpdateArgs(this, 1, true, true), loc.Location + new Vector3(double.Parse(Settings[""step""]), 0, 0));
     }
+}
+public class Setup : ModuleRequest {
+    public Setup(ProximityInputModule m) : base(m, ""Set up"", ""Click to set up."", ModuleRequestSeverity.Request) { }
 }";
 
         private static DirectoryInfo ModulesFolder()
@@ -64,7 +67,9 @@ public class FolderModule : ProximityInputModule {
                 Assert.Equal(1, mm.LoadedModuleCount);
                 ProximityInputModule module = mm.LoadedModules.First().Module;
                 Assert.Equal("Folder", module.FriendlyName);
+                mm.TaskRequested += r => seen.Add("request " + r.Label);
                 mm.Begin();
+                Assert.Equal("request Set up", seen.Last());
                 Assert.Contains(module.ID + "(", settings["ModuleSettings"]);
                 Assert.Contains("begun=yes", settings["ModuleSettings"]);
             }
