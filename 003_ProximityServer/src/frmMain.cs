@@ -47,6 +47,9 @@ namespace ProximityServer {
 
       //Handle DictionaryManager events
       dictman = new ProximityServerConnection();
+      // The plain Connect item serves on the address and port saved at the last connection.
+      dictman.ConnectToIP = System.Net.IPAddress.Parse(Settings.Default.LocalIP);
+      dictman.ConnectToPort = Settings.Default.LocalPort;
       dictman.Connected += new DictionaryConnectedHandler(dictionary_Connected);
       dictman.Reconnected += new EventHandler(dictionary_Reconnected);
       dictman.ConnectionLost += new EventHandler<GroupLab.Networking.DisconnectedEventArgs>(dictionary_ConnectionLost);
@@ -174,17 +177,19 @@ namespace ProximityServer {
 
     void space_DataUpdated(PresenceBase obj) {
       // DataUpdated can be raised off the UI thread, so the frame advance is passed through
-      // ThreadSafeComponentCall instead of calling TickNetwork directly.
-      ModuleManager.ThreadSafeComponentCall(this.lblStatus, "TickNetwork");
+      // ThreadSafeControlCall to this window, which owns TickNetwork, instead of calling it directly.
+      ModuleManager.ThreadSafeControlCall(this, "TickNetwork");
     }
 
     /// <summary>
-    /// Dispose runs even when the form is disposed before Load, but updater is only created in
-    /// frmMain_Load, so these first lines assume Load has already run.
+    /// Dispose runs even when the form is disposed before Load, and updater is only created in
+    /// frmMain_Load, so it is stopped only when Load has run.
     /// </summary>
     protected override void Dispose(bool disposing) {
-      updater.Updated -= new ModuleUpdaterHandler(updater_Updated);
-			updater.Stop();
+      if (updater != null) {
+        updater.Updated -= new ModuleUpdaterHandler(updater_Updated);
+			  updater.Stop();
+      }
 			dictman.Stop(true);
 			dictman.Dispose();
       if (disposing && (components != null)) {
@@ -197,7 +202,10 @@ namespace ProximityServer {
       // WM_SHOWME is the message from Program that asks this running instance to bring itself to
       // the front; every other message goes through the normal handling.
       if (m.Msg == Program.WM_SHOWME) {
-        if (this.WindowState == FormWindowState.Minimized) {
+        // A window hidden in the tray is shown again first.
+        if (!this.Visible) {
+          ShowApplication();
+        } else if (this.WindowState == FormWindowState.Minimized) {
           this.WindowState = FormWindowState.Maximized;
         }
         // Setting TopMost on and then back to its old value lifts the window in front of others
@@ -470,7 +478,7 @@ namespace ProximityServer {
     private void dictionary_ConnectionDropped(object sender, EventArgs e) {
       ModuleManager.ThreadSafeControlCall(this, "SetConnectionState", 
         "Connection Dropped", Resources.disconnected, 
-        this.miConnect, "-", false, true, false, false);
+        this.miConnect, "-", true, true, false, false);
     }
 
     private void dictionary_Disconnecting(object sender, EventArgs e) {

@@ -29,9 +29,10 @@ public class FolderModule : ProximityInputModule {
 }
 public class Setup : ModuleRequest {
     public Setup(ProximityInputModule m) : base(m, ""Set up"", ""Click to set up."", ModuleRequestSeverity.Request) { }
+    protected override void OnActivated() { SignalCompleted(); }
 }";
 
-        private static DirectoryInfo ModulesFolder()
+        internal static DirectoryInfo ModulesFolder()
         {
             DirectoryInfo dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "modules-" + Guid.NewGuid().ToString("N")));
             CompilerParameters p = new CompilerParameters(new[] { typeof(ProximityInputModule).Assembly.Location, "System.dll", "System.Drawing.dll", "System.Windows.Forms.dll" },

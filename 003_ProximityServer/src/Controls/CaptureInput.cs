@@ -11,20 +11,6 @@ using ProximityToolkit.Module;
 
 namespace ProximityServer.Controls
 {
-	/// <summary>
-	/// Distributed event handler for monitor updated.
-	/// </summary>
-	/// <param name="sender">The original sender of the event.</param>
-	/// <param name="presence">The presence containing the data.</param>
-	public delegate void MonitorPresenceHandler(MonitoringSlot sender, PresenceBase presence);
-
-	/// <summary>
-	/// Handler for capturing specific information from a presence
-	/// </summary>
-	/// <param name="sender">The original sender of the event.</param>
-	/// <param name="monitor">The monitor containing the data value.</param>
-	public delegate Vector3 ValueCapturedHandler(CaptureInput sender, Monitor monitor);
-		
     public partial class CaptureInput : UserControl
     {
 		/// <summary>

@@ -46,10 +46,10 @@ namespace ProximityServer.Controls {
         /// <summary>
         /// An ImageList component containing all of the medium (16x16) icons.
         /// </summary>
-        [Description("An ImageList component containing all of the medium (16x16) icons.")]
+        [Description("An ImageList component containing all of the small (16x16) icons.")]
         public static ImageList SmallIcons {
             get {
-                return imlMedium;
+                return imlSmall;
             }
         }
 

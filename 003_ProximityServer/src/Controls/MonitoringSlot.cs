@@ -1,6 +1,4 @@
-using GroupLab.Utilities;
 using ProximityToolkit.Presence;
-using ProximityToolkit.Streaming;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -49,13 +47,15 @@ namespace ProximityServer.Controls {
 			emptyfont = new Font(this.Font, FontStyle.Bold);
 			selectedfont = new Font(this.Font.FontFamily, 12);
 			lblInput.Image = ModuleIconCache.GetSmallImage(this.proptype);
-			this.InputTree.SelectionChanged += new InputTreeSelectionHandler(InputTree_SelectionChanged);
+			InputTree.SelectionChanged += new InputTreeSelectionHandler(InputTree_SelectionChanged);
 		}
 
 		protected override void Dispose(bool disposing) {
 			// Going through the property unsubscribes from the presence root, so it no longer
 			// holds this control alive.
 			this.Input = null; // remove the event handler
+			// The selection event is static, so a disposed slot is taken off it here.
+			InputTree.SelectionChanged -= new InputTreeSelectionHandler(InputTree_SelectionChanged);
 			if (disposing && (components != null)) {
 				components.Dispose();
 			}
