@@ -6,9 +6,9 @@ namespace ProximityToolkit.Tests
 {
     public class GeometryTests
     {
-        internal static void Near(Vector3 expected, Vector3 actual)
+        internal static void Near(Vector3 expected, Vector3 actual, double tolerance = 1e-9)
         {
-            Assert.True(expected.Distance(actual) < 1e-9, "expected " + expected + " but was " + actual);
+            Assert.True(expected.Distance(actual) < tolerance, "expected " + expected + " but was " + actual);
         }
 
         [Fact]

@@ -135,11 +135,11 @@ namespace ProximityServer.Calibration
 						coords[i + 2]
 					};
 
-					// Scale in the same units as the other screen-to-world terms, from one pair:
-					// 100 pixels on screen over 0.5 world units apart gives 200.
-					double fL = (Math.Sqrt(Math.Pow(coords[i + 1].Screen.X - coords[i].Screen.X, 2) +
-						Math.Pow(coords[i + 1].Screen.Y - coords[i].Screen.Y, 2))) /
-						(coords[i].World - coords[i + 1].World).Magnitude;
+					// World units per pixel, as the terms below use it, from one pair: 0.5 world
+					// units apart over 100 pixels on screen gives 0.005.
+					double fL = (coords[i].World - coords[i + 1].World).Magnitude /
+						(Math.Sqrt(Math.Pow(coords[i + 1].Screen.X - coords[i].Screen.X, 2) +
+						Math.Pow(coords[i + 1].Screen.Y - coords[i].Screen.Y, 2)));
 					Vector3 normal2 = GetNormal(tr);
 					Vector3 xAxi = GetXAxis(tr);
 					Vector3 yAxi = normal2.CrossProduct(xAxi);

@@ -181,6 +181,8 @@ namespace ProximityServer.Controls
 			this.tmrCountdown.Stop();
 			this.btnCapture.ForeColor = SystemColors.ControlText;
 			this.btnCapture.Image = Properties.Resources.capture_16x16;
+			// The count shown while counting down is taken off again.
+			this.btnCapture.Text = "";
 
 			if (this.ModeUpdated != null)
 				this.ModeUpdated(this, new EventArgs());
@@ -258,7 +260,7 @@ namespace ProximityServer.Controls
         {
 			if (this.Enabled == true && // screen has control
 				this.liContinuous.Checked == true && // that one option
-				this.monitoringSlot1 != null) // we have data
+				this.monitoringSlot1.Monitor != null) // we have data
 			{
 				Vector3 value;
 
