@@ -26,7 +26,7 @@ namespace ViconInputModule
     /// Facilitates a connection to the Vicon Nexus.
     /// </summary>
     [System.ComponentModel.Description("Facilitates a connection to the Vicon Nexus.")]
-    public class ViconConnection : ViconInputModule.Data.IViconDataSource
+    public class ViconConnection : Data.IViconDataSource
     {
         /// <summary>
         /// Sizes used by the wire reads: ints are 4 bytes and doubles are 8 bytes. BitConverter
@@ -155,7 +155,7 @@ namespace ViconInputModule
                 UpdateData(true);
                 return true;
             }
-            catch (ViconInputModule.NotConnectedException)
+            catch (NotConnectedException)
             {
                 return false;
             }

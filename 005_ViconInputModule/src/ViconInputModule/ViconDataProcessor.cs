@@ -197,7 +197,7 @@ namespace ViconInputModule
         [System.ComponentModel.Description("Returns true if a subject with the given key name exists in the collection of subjects.")]
         public bool HasSubject(string key)
         {
-            return subjects.ContainsKey(key);
+            return subjects.ContainsKey(key.ToLower());
         }
 
 
@@ -267,8 +267,8 @@ namespace ViconInputModule
             {
                 InvalidateSchema();
 
-                // first pull in skeleton information from profile
-                foreach (ViconSubject subj in Subjects)
+                // first pull in skeleton information from profile, for the subjects parked above
+                foreach (ViconSubject subj in old.Values)
                     subj.LoadSkeleton();
 
                 ViconSubject subject = null;

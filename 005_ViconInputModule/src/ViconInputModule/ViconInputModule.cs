@@ -78,6 +78,7 @@ namespace ViconInputModule
 				// begin managing new Nexus process
 				if (nexusprocess != null)
 				{
+				    nexusprocess.EnableRaisingEvents = true;
 				    nexusprocess.Exited += nexusprocess_Exited;
 				}
 			}
@@ -173,8 +174,7 @@ namespace ViconInputModule
                 args.Confidence = confidence * sub.RootSegment.Confidence;
                 args.IsVisible = sub.RootSegment.IsVisible;
                 RotationDecorator rot = p.GetDecorator(typeof(RotationDecorator)) as RotationDecorator;
-                // Needs at least one segment in sub.Segments.
-                rot.Update(args, LocalTransform.Apply(sub.RootSegment.Axis, true), sub.Segments[0].Angle);
+                rot.Update(args, LocalTransform.Apply(sub.RootSegment.Axis, true), sub.RootSegment.Angle);
                 
                 // set the orientation over root
                 OrientationDecorator orientation = p.GetDecorator(typeof(OrientationDecorator)) as OrientationDecorator;

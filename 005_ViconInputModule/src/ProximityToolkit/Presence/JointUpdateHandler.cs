@@ -1,4 +1,3 @@
-using ProximityToolkit.Tracking;
 
 using ViconInputModule;
 using ViconInputModule.Presence;

@@ -15,7 +15,7 @@ namespace ProximityToolkit.Presence {
 
     /// <summary>Initializes a new instance of the <see cref="PresenceStick"/> class.</summary>
     public PresenceStick(IPresenceNode parent, string name): base(parent, name, parent.IsProxy) {
-      this.line = new LineSegment(parent);
+      this.line = new LineSegment(parent as ITransformNode);
     }
 
     protected LineSegment line;

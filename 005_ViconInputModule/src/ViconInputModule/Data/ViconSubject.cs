@@ -127,6 +127,8 @@ namespace ViconInputModule.Data {
     /// <summary>Creates all defined objects from the skeleton definition.</summary>
     [Description("Instantiates definitions from the skeleton.")]
     internal void LoadSkeleton() {
+      // A reload starts from an empty skeleton.
+      this.markers.Clear(); this.segments.Clear(); this.joints.Clear(); this.sticks.Clear(); this.rootseg = null;
       //Retrieve clean name
       string name = this.Name;
       // These characters are stripped from the subject name to form the skeleton file name, e.g.
@@ -136,8 +138,7 @@ namespace ViconInputModule.Data {
 
       //Load skeleton name from file system
       string path = processor.Module.Settings["vskpath"];
-      // Trailing backslashes are trimmed so the path never doubles its separator.
-      System.IO.FileInfo fso = new System.IO.FileInfo(path.TrimEnd('\\') + "\\" + name + ".vsk");
+      System.IO.FileInfo fso = new System.IO.FileInfo(System.IO.Path.Combine(path, name + ".vsk"));
       this.skeleton = new ViconSkeleton(fso);
 
       //Instantiate segments

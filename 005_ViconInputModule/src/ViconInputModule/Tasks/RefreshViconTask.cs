@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Forms;
 
-using ProximityToolkit.Expression2;
 using ProximityToolkit;
 using ProximityToolkit.Module;
 

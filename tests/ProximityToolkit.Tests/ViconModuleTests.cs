@@ -1,0 +1,174 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using ProximityToolkit.Module;
+using ProximityToolkit.Presence;
+using Xunit;
+
+namespace ProximityToolkit.Tests
+{
+    /// <summary>
+    /// The motion-capture module as the server runs it: loaded from a folder, fed by the tracker
+    /// stand-in over loopback, updating a space between BeginUpdate and EndUpdate.
+    /// </summary>
+    public class ViconModuleTests
+    {
+        private const string Id = "290b3ebd-53c3-48a7-84d9-7ae60cb66877";
+        private static readonly string StandIn = AppDomain.CurrentDomain.BaseDirectory.Replace(Path.Combine("tests", "ProximityToolkit.Tests"), Path.Combine("stubs", "Nexus"));
+        private static readonly string Skeletons = Path.Combine(StandIn, "sample");
+
+        // WhiteHat at (1000,2000,1700) looking along -Y (a quarter turn about Z), Pencil unturned at
+        // (2000,500,1000); the markers where the sample skeletons put them.
+        private const string Hat = "1000 2100 1700  1000 1900 1700  1000 2000 1780  1100 2000 1700  0 0 1.5707963267948966  1000 2000 1700";
+        private const string Pen = "1920 500 1000  2080 500 1000  1960 500 1012  0 0 0  2000 500 1000";
+
+        private static IEnumerable<string> Channels(string subject, params string[] markers)
+        {
+            foreach (string m in markers)
+                foreach (char c in "XYZ") yield return subject + ":" + m + " <P-" + c + ">";
+            foreach (string l in new[] { "A-X", "A-Y", "A-Z", "T-X", "T-Y", "T-Z" }) yield return subject + ":" + subject + " <" + l + ">";
+        }
+
+        /// <summary>Frame 0 has both subjects; frame 1 only WhiteHat, so fewer channels.</summary>
+        private static string DataFile()
+        {
+            List<string> lines = new List<string> { "channels", "Time 30fps <F>" };
+            lines.AddRange(Channels("WhiteHat", "Back", "Front", "Top", "Left"));
+            lines.AddRange(Channels("Pencil", "Butt", "Tip", "Clip"));
+            lines.AddRange(new[] { "frames", "0 " + Hat + " " + Pen, "channels", "Time 30fps <F>" });
+            lines.AddRange(Channels("WhiteHat", "Back", "Front", "Top", "Left"));
+            lines.AddRange(new[] { "frames", "1 " + Hat });
+            string file = Path.Combine(Path.GetTempPath(), "nexus-" + Guid.NewGuid().ToString("N") + ".txt");
+            File.WriteAllLines(file, lines);
+            return file;
+        }
+
+        private static Process StartNexus(int port)
+        {
+            Process p = Process.Start(new ProcessStartInfo(Path.Combine(StandIn, "Nexus"), "\"" + DataFile() + "\" " + port) { UseShellExecute = false, RedirectStandardOutput = true });
+            Assert.Contains("listening", p.StandardOutput.ReadLine());
+            return p;
+        }
+
+        private static ModuleManager Begin(int port, bool skeletons, List<ModuleRequest> requests)
+        {
+            DirectoryInfo dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "modules-" + Guid.NewGuid().ToString("N")));
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ViconInputModule.dll"), Path.Combine(dir.FullName, "ViconInputModule.dll"));
+            string settings = Id + "(port=" + port + (skeletons ? ";vskpath=" + Uri.EscapeDataString(Skeletons) : "") + ")";
+            ModuleManager mm = new ModuleManager();
+            mm.SettingRequested += name => name == "ModuleSettings" ? settings : "";
+            mm.TaskRequested += requests.Add;
+            mm.Load(dir, "*.dll", false);
+            mm.Begin();
+            return mm;
+        }
+
+        /// <summary>Runs the body with the stand-in on a free port and the module begun against it.</summary>
+        private static void Run(bool skeletons, Action<ModuleManager, ProximitySpace, List<ModuleRequest>> body)
+        {
+            int port = Net.FreePort();
+            Process nexus = StartNexus(port);
+            try
+            {
+                List<ModuleRequest> requests = new List<ModuleRequest>();
+                using (ModuleManager mm = Begin(port, skeletons, requests))
+                    body(mm, new ProximitySpace(), requests);
+            }
+            finally { nexus.Kill(); }
+        }
+
+        private static void Update(ModuleManager mm, ProximitySpace space)
+        {
+            space.BeginUpdate();
+            mm.LoadedModules.First().Module.Update(space);
+            space.EndUpdate();
+        }
+
+        private static T Decorator<T>(ProximitySpace space, string presence)
+        {
+            return (T)space.GetPresence(presence).GetDecorator(typeof(T));
+        }
+
+        [Fact]
+        public void EachSubjectBecomesAPresenceWithItsLocationPointersAndOrientation()
+        {
+            Run(true, (mm, space, requests) =>
+            {
+                Update(mm, space);
+                // The module turns tracker (x, y, z), z up, into room (y, z, x), y up.
+                GeometryTests.Near(new Vector3(2000, 1700, 1000), Decorator<LocationDecorator>(space, "WhiteHat").Location);
+                IPointer gaze = Decorator<PointerDecorator>(space, "WhiteHat").GetPointer("Gaze");
+                GeometryTests.Near(new Vector3(1900, 1700, 1000), gaze.Location);
+                GeometryTests.Near(new Vector3(-1, 0, 0), gaze.Direction);
+                OrientationDecorator o = Decorator<OrientationDecorator>(space, "WhiteHat");
+                Assert.Equal(-90, o.AzimuthAngle.Degrees, 6);
+                Assert.Equal(0, o.InclineAngle.Degrees, 6);
+                Assert.Equal(0, o.RollAngle.Degrees, 6);
+                Assert.Equal(90, Decorator<RotationDecorator>(space, "WhiteHat").Angle.Degrees, 6);
+                Assert.Equal(0.99f, space.GetPresence("WhiteHat").Confidence, 6);
+
+                PointerDecorator pencil = Decorator<PointerDecorator>(space, "Pencil");
+                GeometryTests.Near(new Vector3(500, 1000, 2080), pencil.GetPointer("Forward").Location);
+                GeometryTests.Near(new Vector3(0, 0, 1), pencil.GetPointer("Forward").Direction);
+                GeometryTests.Near(new Vector3(500, 1000, 1920), pencil.GetPointer("Backward").Location);
+                GeometryTests.Near(new Vector3(0, 0, -1), pencil.GetPointer("Backward").Direction);
+            });
+        }
+
+        [Fact]
+        public void AChannelSetOfAnotherLengthIsReadAgainAndAGoneSubjectIsRemoved()
+        {
+            Run(true, (mm, space, requests) =>
+            {
+                Update(mm, space);
+                Assert.Equal(new[] { "Pencil", "WhiteHat" }, space.Presences.Select(p => p.Name).OrderBy(n => n).ToArray());
+                Update(mm, space);
+                Assert.Equal(new[] { "WhiteHat" }, space.Presences.Select(p => p.Name).ToArray());
+                Update(mm, space);
+                Assert.Equal(new[] { "Pencil", "WhiteHat" }, space.Presences.Select(p => p.Name).OrderBy(n => n).ToArray());
+                GeometryTests.Near(new Vector3(500, 1000, 2000), Decorator<LocationDecorator>(space, "Pencil").Location);
+            });
+        }
+
+        [Fact]
+        public void AMissingSkeletonFolderRaisesItsRequestAndSkeletonsLoadOnRefresh()
+        {
+            Run(false, (mm, space, requests) =>
+            {
+                ModuleRequest vsk = requests.Single(r => r.Label == "Set Vicon Repository Path");
+                Assert.Equal(ModuleRequestSeverity.Request, vsk.Severity);
+                Assert.DoesNotContain(requests, r => r.Label == "Connect to Vicon Nexus");
+                Update(mm, space);
+                Assert.False(space.GetPresence("WhiteHat").IsVisible);
+
+                ProximityInputModule module = mm.LoadedModules.First().Module;
+                module.Settings["vskpath"] = Skeletons;
+                module.GetMenuItems().Single(i => i.Text == "Refresh Subjects").PerformClick();
+                Update(mm, space);
+                Assert.True(space.GetPresence("WhiteHat").IsVisible);
+                GeometryTests.Near(new Vector3(2000, 1700, 1000), Decorator<LocationDecorator>(space, "WhiteHat").Location);
+            });
+        }
+
+        [Fact]
+        public void ARefusedConnectionRaisesItsRequestAndActivatingItConnects()
+        {
+            int port = Net.FreePort();
+            List<ModuleRequest> requests = new List<ModuleRequest>();
+            using (ModuleManager mm = Begin(port, true, requests))
+            {
+                ModuleRequest connect = requests.Single(r => r.Label == "Connect to Vicon Nexus");
+                Assert.Equal(ModuleRequestSeverity.Problem, connect.Severity);
+                Process nexus = StartNexus(port);
+                try
+                {
+                    connect.Activate();
+                    Assert.True(connect.IsComplete);
+                }
+                finally { nexus.Kill(); }
+            }
+        }
+    }
+}
