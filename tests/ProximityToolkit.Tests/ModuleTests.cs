@@ -22,6 +22,7 @@ public class FolderModule : ProximityInputModule {
     public override string FriendlyName { get { return ""Folder""; } }
     protected override void OnInitialize() { DefineSetting(""step"", ""1""); }
     protected override void OnBegin() { Settings[""begun""] = ""yes""; RaiseRequest(new Setup(this)); }
+    protected override void OnEnd() { Settings[""ended""] = ""yes""; }
     protected override void OnUpdate(ProximitySpace space) {
         LocationDecorator loc = (LocationDecorator)space.GetPresence(""Walker"").GetDecorator(typeof(LocationDecorator));
         loc.Update(new DecoratorUpdateArgs(this, 1, true, true), loc.Location + new Vector3(double.Parse(Settings[""step""]), 0, 0));
@@ -61,6 +62,7 @@ public class Setup : ModuleRequest {
             DirectoryInfo dir = ModulesFolder();
             Dictionary<string, string> settings = new Dictionary<string, string>();
             List<string> seen = new List<string>();
+            ProximityInputModule ended;
             using (ModuleManager mm = Manager(settings, seen))
             {
                 mm.Load(dir, "*.dll", false);
@@ -73,7 +75,9 @@ public class Setup : ModuleRequest {
                 Assert.Equal("request Set up", seen.Last());
                 Assert.Contains(module.ID + "(", settings["ModuleSettings"]);
                 Assert.Contains("begun=yes", settings["ModuleSettings"]);
+                ended = module;
             }
+            Assert.Equal("yes", ended.Settings["ended"]);
 
             // A second start knows both files: nothing is new or changed, and the saved settings come back.
             seen.Clear();
