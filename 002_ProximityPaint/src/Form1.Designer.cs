@@ -80,12 +80,12 @@ namespace ProximityPaint
 			this.presenceManager1.Controls.Add(this.Display);
 			this.presenceManager1.Controls.Add(this.Hat);
 			this.presenceManager1.Controls.Add(this.Pencil);
-			this.presenceManager1.IP = ((System.Net.IPAddress)(resources.GetObject("presenceManager1.IP")));
+			this.presenceManager1.IP = System.Net.IPAddress.Parse(global::ProximityPaint.Properties.Settings.Default.ServerIP);
 			this.presenceManager1.Location = new System.Drawing.Point(12, 12);
 			this.presenceManager1.MaintainEmbodiment = true;
 			this.presenceManager1.Name = "presenceManager1";
 			this.presenceManager1.Padding = new System.Windows.Forms.Padding(3);
-			this.presenceManager1.Port = 888;
+			this.presenceManager1.Port = global::ProximityPaint.Properties.Settings.Default.ServerPort;
 			this.presenceManager1.Size = new System.Drawing.Size(195, 199);
 			this.presenceManager1.TabIndex = 0;
 			this.presenceManager1.Visible = false;

@@ -67,6 +67,8 @@ namespace ProximityPaint
 			
 			shadeMenu.AddItem(new SideMenu.MenuItem("", Color.White, Color.DimGray));
 			shadeMenu.AddItem(new SideMenu.MenuItem("", Color.White, Color.Black));
+			// Mended: no colour was selected, so UpdateShades below read a null SelectedItem.
+			colorMenu.SelectedIndex = 0;
 			// Index 4 is the unblended colour.
 			shadeMenu.SelectedIndex = 4;
 
@@ -199,8 +201,11 @@ namespace ProximityPaint
 		private void presenceManager1_OnUpdated(object sender, EventArgs e)
 		{
 			// track pointing states
-			Point pencilpos = pencilfront != null && pencilfront.PointsToward ? pencilfront.DisplayCoordinates.Value : new Point(int.MaxValue, int.MaxValue);
-			Point hattracker = hatfront != null && hatfront.PointsToward ? hatfront.DisplayCoordinates.Value : new Point(int.MaxValue, int.MaxValue);
+			// Mended: these tested PointsToward, which also holds when the pointer aims beside the
+			// display, where DisplayCoordinates is null and .Value threw; so did the pencil's and the
+			// hat's handlers below.
+			Point pencilpos = pencilfront != null && pencilfront.PointsAt ? pencilfront.DisplayCoordinates.Value : new Point(int.MaxValue, int.MaxValue);
+			Point hattracker = hatfront != null && hatfront.PointsAt ? hatfront.DisplayCoordinates.Value : new Point(int.MaxValue, int.MaxValue);
 			colorMenu.UpdatePoints(hattracker, pencilpos);
 			shadeMenu.UpdatePoints(hattracker, pencilpos);
 			
@@ -236,10 +241,12 @@ namespace ProximityPaint
 		
 		private void PencilToDisplay_OnUpdated(RelationEventArgs args)
 		{
+			// Mended: updates that came before Form1_Load drew into a canvas not yet made.
+			if(canvas == null) return;
 			// front of the wand is the pencil
 			if(pencilfront != null && pencilfront.PointsToward)
 			{
-				if(pencilfront.Distance < WAND_FORE_HOVER)
+				if(pencilfront.Distance < WAND_FORE_HOVER && pencilfront.PointsAt)
 				{
 					Point scenecoords = PointToClient(pencilfront.DisplayCoordinates.Value);
 					// The canvas is painted scaled by zoom at canvasloc, so screen points are
@@ -260,7 +267,8 @@ namespace ProximityPaint
 				}
 				else
 				{
-					// Leaving the drawing range ends the stroke, so the next one does not join it.
+					// Leaving the drawing range, or the display, ends the stroke, so the next one
+					// does not join it.
 					firstpoint = true;
 					drawingpen.Width = 0;
 				}
@@ -269,7 +277,7 @@ namespace ProximityPaint
 			// back of the wand is the eraser
 			if(pencilback != null && pencilback.PointsToward)
 			{
-				if(args.ProxemicPointing["Backward"].Distance < WAND_BACK_HOVER)
+				if(args.ProxemicPointing["Backward"].Distance < WAND_BACK_HOVER && pencilback.PointsAt)
 				{
 					Point scenecoords = PointToClient(args.ProxemicPointing["Backward"].DisplayCoordinates.Value);
 					Point truecoords = new Point((int)((scenecoords.X - canvasloc.X) / zoom),
@@ -301,8 +309,10 @@ namespace ProximityPaint
 		
 		private void HatToDisplay_OnUpdated(RelationEventArgs args)
 		{
+			// Mended: updates that came before Form1_Load read the size of a canvas not yet made.
+			if(canvas == null) return;
 			// look offset
-			if(hatfront != null && hatfront.PointsToward)
+			if(hatfront != null && hatfront.PointsAt)
 			{
 				lookoffset = new Point(hatfront.DisplayCoordinates.Value.X - centre.X, hatfront.DisplayCoordinates.Value.Y - centre.Y);
 			}

@@ -31,8 +31,8 @@ namespace ProximityToolkit
 		private RelationType monitor = RelationType.All;
 
 		/// <summary>
-		/// Never assigned in this class, so every IPresenceEventArgs property below returns null or
-		/// RelationType.None.
+		/// The args of the last update, which the IPresenceEventArgs properties below return; null
+		/// or RelationType.None before the first.
 		/// </summary>
 		private PresenceEventArgs lastargs = null;
 
@@ -323,6 +323,7 @@ namespace ProximityToolkit
 			// Each relation interface is queried only when that event has subscribers, so
 			// unsubscribed relations cost nothing.
 			PresenceEventArgs args = new PresenceEventArgs(presence, monitor);
+			lastargs = args;
 
 			object test;
 			if (OnLocationUpdated != null)
@@ -442,7 +443,7 @@ namespace ProximityToolkit
 				if (InvokeRequired)
 					Invoke(d, args);	// invoke it with the passed arguments
 				else
-					d.Method.Invoke(d.Target, args);
+					d.DynamicInvoke(args);	// Mended: Method.Invoke ran only the last handler of several
 			}
 		}
 		#endregion

@@ -215,7 +215,7 @@ namespace ProximityToolkit
                 if (this.InvokeRequired)
                     this.Invoke(d, args);
                 else
-                    d.Method.Invoke(d.Target, args);
+                    d.DynamicInvoke(args);   // Mended: Method.Invoke ran only the last handler of several
             }
         }
 
@@ -227,6 +227,12 @@ namespace ProximityToolkit
             // again.
             if (dictman.IsConnected)
                 return isstarted;
+
+            // Under Mono a hidden control has no window until its Handle is read, and without one
+            // InvokeRequired is false on every thread, so the controls' events would run on the
+            // network's thread; the windows are made here, on the thread that starts.
+            IntPtr handle = Handle;
+            foreach (Control c in Controls) handle = c.Handle;
 
             bool success = dictman.Start(true);
             if (!success)
@@ -243,10 +249,9 @@ namespace ProximityToolkit
 
             // Started is raised even when the dialog was cancelled. Subscribers have to check
             // IsStarted.
+            // Mended: OnStarted was raised here once more, after the Started handler added in
+            // Initialize had raised it, so this instance's subscribers received it twice.
             InvokeDelegate(Started, this, new EventArgs());
-            // OnStarted also runs through the Started handler added in Initialize, so this
-            // instance's subscribers receive it twice.
-            InvokeDelegate(OnStarted, this, new EventArgs());
             
             return isstarted;
         }

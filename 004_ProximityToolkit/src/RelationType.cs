@@ -16,6 +16,11 @@ namespace ProximityToolkit
         Motion = 16,
         Pointing = 32,
         Collision = 64,
-        All = Location | Direction | Orientation | Rotation | Motion | Pointing | Collision
+        All = Location | Direction | Orientation | Rotation | Motion | Pointing | Collision,
+        /// <summary>The paint program's name for monitoring every relation.</summary>
+        Touch = All,
+        /// <summary>What a RelationControl reports while both presences are located, so that their
+        /// distance is known.</summary>
+        Proximity = 128
     }
 }
