@@ -1,9 +1,7 @@
 using System;
 using System.Configuration;
-using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using ProximityPaint;
@@ -65,25 +63,12 @@ namespace ProximityToolkit.Tests
             space.Publish();
         }
 
-        // Waits while this thread handles the controls' events, which the network's thread hands
-        // to it.
-        private static bool Pump(Func<bool> condition, double seconds = 5)
-        {
-            Stopwatch sw = Stopwatch.StartNew();
-            while (!condition() && sw.Elapsed.TotalSeconds < seconds)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-            return condition();
-        }
-
         // Stopping waits for the network's thread, which may wait for this one.
         private static void Stop(PresenceManager manager)
         {
             Thread stop = new Thread(() => manager.Stop(true));
             stop.Start();
-            Assert.True(Pump(() => !stop.IsAlive));
+            Assert.True(Net.Pump(() => !stop.IsAlive));
         }
 
         // Runs a start whose embodiment dialog is cancelled if it still waits after 10 s.
@@ -126,7 +111,7 @@ namespace ProximityToolkit.Tests
 
                     Move(server.Space, "Hand", V(4, 5, 6));
                     string[] last = { "location Hand " + V(4, 5, 6), "direction " + V(4, 5, 6), "updated Location, Direction" };
-                    Assert.True(Pump(() => log.Lines.Length >= 3 && log.Lines.Skip(log.Lines.Length - 3).SequenceEqual(last)));
+                    Assert.True(Net.Pump(() => log.Lines.Length >= 3 && log.Lines.Skip(log.Lines.Length - 3).SequenceEqual(last)));
                     Assert.Equal(V(4, 5, 6), hand.ProxemicLocation.Location);
                 }
                 finally { Stop(manager); }
@@ -159,13 +144,13 @@ namespace ProximityToolkit.Tests
                     Move(server.Space, "Wand", V(0, 0, 100));
                     Assert.True(Bounded(manager.Start));
                     Move(server.Space, "Wand", V(500, 750, 100));
-                    Assert.True(Pump(() => log.Lines.Length > 1 && log.Lines[log.Lines.Length - 2] == "at " + new Point(480, 270)));
+                    Assert.True(Net.Pump(() => log.Lines.Length > 1 && log.Lines[log.Lines.Length - 2] == "at " + new Point(480, 270)));
                     Assert.Equal("updated Proximity", log.Lines[log.Lines.Length - 1]);
                     Assert.Equal(Math.Sqrt(500 * 500 + 100 * 100), relation.ProxemicLocation.HorizontalDistance, 6);
 
                     // Aiming beside the board, the wand points toward it but at no screen point.
                     Move(server.Space, "Wand", V(2500, 750, 100));
-                    Assert.True(Pump(() => log.Lines[log.Lines.Length - 1] == "updated Proximity" && log.Lines[log.Lines.Length - 2] == "beside"));
+                    Assert.True(Net.Pump(() => log.Lines[log.Lines.Length - 1] == "updated Proximity" && log.Lines[log.Lines.Length - 2] == "beside"));
                 }
                 finally { Stop(manager); }
             }
@@ -185,21 +170,21 @@ namespace ProximityToolkit.Tests
                 try
                 {
                     form.Show();
-                    Bitmap canvas = (Bitmap)typeof(Form1).GetField("canvas", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                    Bitmap canvas = Net.Field<Bitmap>(form, "canvas");
                     // The board is shown on the form, so the pencil at its centre draws at the
                     // canvas's centre.
                     server.Space.GetDisplay("SmartBoard").DisplayBounds = form.RectangleToScreen(form.ClientRectangle);
                     int step = 0;
-                    Assert.True(Pump(() =>
+                    Assert.True(Net.Pump(() =>
                     {
                         Move(server.Space, "WhiteHat", V(1000, 500, 500 + step % 2));
                         Move(server.Space, "Pencil", V(1000, 500, 200 + step++ % 2));
-                        Pump(() => false, 0.05);
+                        Net.Pump(() => false, 0.05);
                         return canvas.GetPixel(512, 300).ToArgb() != Color.White.ToArgb();
                     }));
                     Assert.Equal(Color.White.ToArgb(), canvas.GetPixel(5, 5).ToArgb());
                 }
-                finally { Stop((PresenceManager)typeof(Form1).GetField("presenceManager1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)); }
+                finally { Stop(Net.Field<PresenceManager>(form, "presenceManager1")); }
             }
         }
     }

@@ -4,7 +4,9 @@ using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using GroupLab.Networking;
 using ProximityToolkit.Networking;
 
@@ -34,6 +36,18 @@ namespace ProximityToolkit.Tests
                 Thread.Sleep(10);
             }
             return condition();
+        }
+
+        /// <summary>Like WaitFor, handling this thread's window messages while it waits.</summary>
+        public static bool Pump(Func<bool> condition, double seconds = 5)
+        {
+            return WaitFor(() => { Application.DoEvents(); return condition(); }, seconds);
+        }
+
+        /// <summary>The value of an object's private field, for looking at a window's parts.</summary>
+        public static T Field<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
         }
     }
 

@@ -13,20 +13,9 @@ namespace ProximityToolkit.Tests
 {
     public class ServerTests
     {
-        private static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-        }
-
         private static void Call(object o, string name)
         {
             o.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(o, new object[] { null, EventArgs.Empty });
-        }
-
-        /// <summary>Runs the window's messages until the condition holds, at most five seconds.</summary>
-        private static bool Pump(Func<bool> condition)
-        {
-            return Net.WaitFor(() => { Application.DoEvents(); return condition(); });
         }
 
         [Fact]
@@ -42,23 +31,23 @@ namespace ProximityToolkit.Tests
                 {
                     foreach (ConnectDialog d in Application.OpenForms.OfType<ConnectDialog>().ToArray())
                     {
-                        Field<NumericUpDown>(d, "nudPort").Value = port;
+                        Net.Field<NumericUpDown>(d, "nudPort").Value = port;
                         d.DialogResult = DialogResult.OK;
                     }
                 };
                 answer.Start();
                 form.Show();
-                ToolStripSplitButton status = Field<ToolStripSplitButton>(form, "tsbStatus");
-                Assert.True(Pump(() => status.Text == "Connected"));
+                ToolStripSplitButton status = Net.Field<ToolStripSplitButton>(form, "tsbStatus");
+                Assert.True(Net.Pump(() => status.Text == "Connected"));
 
                 using (ProximityClientConnection client = new ProximityClientConnection())
                 {
                     Assert.True(client.Start(Net.Ip, port, true));
-                    Assert.True(Pump(() => Field<ToolStripStatusLabel>(form, "lblClientCount").Text == "1"));
+                    Assert.True(Net.Pump(() => Net.Field<ToolStripStatusLabel>(form, "lblClientCount").Text == "1"));
                 }
 
                 Call(form, "miDisconnect_Click");
-                Assert.True(Pump(() => status.Text == "Disconnected"));
+                Assert.True(Net.Pump(() => status.Text == "Disconnected"));
                 Call(form, "miExit_Click");
             }
         }
@@ -69,7 +58,7 @@ namespace ProximityToolkit.Tests
             using (ModuleManager mm = new ModuleManager())
             using (frmMain form = new frmMain(mm))
             {
-                ProximitySpace space = Field<ProximitySpace>(form, "space");
+                ProximitySpace space = Net.Field<ProximitySpace>(form, "space");
                 space.GetDisplay("Wall").DisplayBounds = new Rectangle(0, 0, 800, 600);
                 space.GetVolume("Table").Wireframe.AddVertex(new Vector3(1, 2, 3));
                 space.GetDevice("Camera").LocalTransform = Matrix.Translation(new Vector3(4, 5, 6));
@@ -89,10 +78,10 @@ namespace ProximityToolkit.Tests
                 Assert.Equal(new Vector3(1, 2, 3), space.GetVolume("Table").Location);
                 Assert.Equal(new Vector3(4, 5, 6), space.GetDevice("Camera").Location);
 
-                ToolStripButton play = Field<ToolStripButton>(form, "btnPlayRecording");
+                ToolStripButton play = Net.Field<ToolStripButton>(form, "btnPlayRecording");
                 Assert.False(play.Enabled);
                 Call(form, "btnRecord_Click");
-                Field<ProximityServerConnection>(form, "dictman").AddKey("/note", 1);
+                Net.Field<ProximityServerConnection>(form, "dictman").AddKey("/note", 1);
                 Call(form, "btnRecord_Click");
                 Assert.True(play.Enabled);
             }
@@ -112,7 +101,7 @@ namespace ProximityToolkit.Tests
                 Assert.Equal(0, problems.Panel.ProblemCount);
                 Assert.Equal(1, problems.Panel.WarningCount);
 
-                ListView list = Field<ListView>(problems.Panel, "list");
+                ListView list = Net.Field<ListView>(problems.Panel, "list");
                 ((ModuleRequest)list.Items[0].Tag).Activate();
                 Assert.Equal(0, problems.Panel.WarningCount);
                 Assert.Equal(2, changes);

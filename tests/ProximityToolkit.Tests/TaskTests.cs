@@ -15,11 +15,6 @@ namespace ProximityToolkit.Tests
     {
         private static Vector3 V(double x, double y, double z) { return new Vector3(x, y, z); }
 
-        private static T Field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
-        }
-
         private static void Near(Vector3 expected, Vector3 actual) { GeometryTests.Near(expected, actual, 1e-3); }
 
         /// <summary>Presses OK or Cancel, and tells which one the panel reported.</summary>
@@ -38,8 +33,8 @@ namespace ProximityToolkit.Tests
             ProximitySpace space = new ProximitySpace();
             SpaceCalibrationPanel panel = new SpaceCalibrationPanel(space);
             Assert.True(space.IsCalibrating);
-            Field<CaptureInput>(panel, "front").SetValue(V(0, 0, -2), true);
-            Field<CaptureInput>(panel, "centre").SetValue(V(1, 2, 3), true);
+            Net.Field<CaptureInput>(panel, "front").SetValue(V(0, 0, -2), true);
+            Net.Field<CaptureInput>(panel, "centre").SetValue(V(1, 2, 3), true);
             Near(V(0, 0, -1), space.AbsFront);
             Near(V(-1, 0, 0), space.AbsRight);
             Assert.Equal(DialogResult.OK, Press(panel, "OK"));
@@ -52,10 +47,10 @@ namespace ProximityToolkit.Tests
         {
             DisplayPlane display = new ProximitySpace().GetDisplay("Wall");
             DisplayMappingPanel panel = new DisplayMappingPanel(display);
-            Field<ComboBox>(panel, "screens").SelectedItem = Screen.PrimaryScreen;
+            Net.Field<ComboBox>(panel, "screens").SelectedItem = Screen.PrimaryScreen;
             Assert.True(display.IsMapped);
             Assert.Equal(Screen.PrimaryScreen.Bounds, display.DisplayBounds);
-            Field<NumericUpDown>(panel, "width").Value = 640;
+            Net.Field<NumericUpDown>(panel, "width").Value = 640;
             Press(panel, "OK");
             Assert.Equal(640, display.DisplayBounds.Width);
         }
@@ -66,7 +61,7 @@ namespace ProximityToolkit.Tests
         /// </summary>
         private static void Touch(object wizard)
         {
-            IList coords = Field<IList>(wizard, "coords");
+            IList coords = Net.Field<IList>(wizard, "coords");
             Type coordinate = coords.GetType().GetGenericArguments()[0];
             foreach (Point p in new[] { new Point(100, 100), new Point(400, 300), new Point(150, 500), new Point(700, 200) })
                 coords.Add(Activator.CreateInstance(coordinate, V(p.X / 2.0, 1000 - p.Y / 2.0, 0), p, V(p.X / 2.0, 1000 - p.Y / 2.0, 50)));
@@ -86,10 +81,10 @@ namespace ProximityToolkit.Tests
             for (int kind = 0; kind < 2; kind++)
             {
                 DisplayCalibrationPanel panel = new DisplayCalibrationPanel(display);
-                Field<ComboBox>(panel, "pointers").SelectedIndex = 0;
-                Field<ComboBox>(panel, "wizards").SelectedIndex = kind;
+                Net.Field<ComboBox>(panel, "pointers").SelectedIndex = 0;
+                Net.Field<ComboBox>(panel, "wizards").SelectedIndex = kind;
                 panel.GetType().GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(panel, null);
-                Form wizard = Field<Form>(panel, "wizard");
+                Form wizard = Net.Field<Form>(panel, "wizard");
                 display.SetCorners(V(9, 9, 9), V(10, 9, 9), V(9, 8, 9));
                 Touch(wizard);
                 Near(V(0, 1000, 0), display.Plane.Point);
@@ -107,15 +102,15 @@ namespace ProximityToolkit.Tests
             table.Wireframe.AddVertex(V(1, 0, 0));
             table.Wireframe.AddVertex(V(3, 0, 0));
             RepositionTask panel = new RepositionTask(table);
-            Field<CaptureInput>(panel, "move").SetValue(V(0, 5, 0), true);
-            Field<NumericUpDown>(panel, "turn").Value = 90;
+            Net.Field<CaptureInput>(panel, "move").SetValue(V(0, 5, 0), true);
+            Net.Field<NumericUpDown>(panel, "turn").Value = 90;
             Press(panel, "OK");
             Near(V(2, 5, 0), table.Location);
             Near(V(2, 5, 1), table.Wireframe.Vertices[0]);
 
             CaptureDevice camera = space.GetDevice("Camera");
             panel = new RepositionTask(camera);
-            Field<CaptureInput>(panel, "move").SetValue(V(1, 0, 0), true);
+            Net.Field<CaptureInput>(panel, "move").SetValue(V(1, 0, 0), true);
             Assert.Equal(DialogResult.Cancel, Press(panel, "Cancel"));
             Near(V(0, 0, 0), camera.Location);
         }
@@ -126,7 +121,7 @@ namespace ProximityToolkit.Tests
             Volume volume = new ProximitySpace().GetVolume("Zone");
             FixedVolumeTaskPanel panel = new FixedVolumeTaskPanel(volume);
             Assert.True(volume.IsDefining);
-            CaptureInput point = Field<CaptureInput>(panel, "point");
+            CaptureInput point = Net.Field<CaptureInput>(panel, "point");
             foreach (Vector3 v in new[] { V(0, 0, 0), V(2, 0, 0), V(2, 0, 2), V(0, 0, 2) })
             {
                 point.SetValue(v, false);
@@ -145,8 +140,8 @@ namespace ProximityToolkit.Tests
         {
             CaptureDevice camera = new ProximitySpace().GetDevice("Camera");
             CaptureDeviceTaskPanel panel = new CaptureDeviceTaskPanel(camera);
-            Field<CaptureInput>(panel, "position").SetValue(V(0, 2, 0), true);
-            Field<CaptureInput>(panel, "facing").SetValue(V(5, 2, 0), true);
+            Net.Field<CaptureInput>(panel, "position").SetValue(V(0, 2, 0), true);
+            Net.Field<CaptureInput>(panel, "facing").SetValue(V(5, 2, 0), true);
             Press(panel, "OK");
             Near(V(0, 2, 0), camera.Location);
             Near(V(1, 0, 0), camera.LocalTransform.Apply(V(0, 0, 1), true));
