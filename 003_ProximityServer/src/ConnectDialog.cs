@@ -44,12 +44,24 @@ namespace ProximityServer
             nudPort.Value = Settings.Default.LocalPort;
             Controls.Add(nudPort);
 
-            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(114, 76) };
+            Button ok = new Button { Text = "OK", Location = new Point(114, 76) };
+            ok.Click += ok_Click;
             Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(195, 76) };
             Controls.Add(ok);
             Controls.Add(cancel);
             AcceptButton = ok;
             CancelButton = cancel;
+        }
+
+        void ok_Click(object sender, EventArgs e)
+        {
+            IPAddress ip;
+            if (!IPAddress.TryParse(cbIP.Text.Trim(), out ip))
+            {
+                MessageBox.Show("Please enter an IP address.", Text, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
+            }
+            DialogResult = DialogResult.OK;
         }
 
         public IPAddress SelectedIP

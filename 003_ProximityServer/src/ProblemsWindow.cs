@@ -59,6 +59,8 @@ namespace ProximityServer
             list.Columns.Add("Description", 260);
             list.ItemActivate += (s, e) => { foreach (ListViewItem i in list.SelectedItems) ((ModuleRequest)i.Tag).Activate(); };
             Controls.Add(list);
+            // Made on the window's thread, so that OnUiThread can tell a module's thread from it.
+            CreateHandle();
         }
 
         public ModuleManager ModuleManager
@@ -90,7 +92,7 @@ namespace ProximityServer
             return n;
         }
 
-        /// <summary>Requests come from the modules' threads; the list changes on its own.</summary>
+        /// <summary>Requests come from the modules' threads; the list changes on its own thread.</summary>
         private void OnUiThread(MethodInvoker call)
         {
             if (InvokeRequired) BeginInvoke(call);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Drawing;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -50,6 +51,10 @@ namespace ProximityServer
                 }
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
+
+                // Mono's settings store writes a setting that still holds its default as an empty value
+                // on a Save, so each one is set to its value before the module manager's first Save.
+                foreach (SettingsProperty p in Settings.Default.Properties) Settings.Default[p.Name] = Settings.Default[p.Name];
 
                 ModuleManager mm = new ModuleManager();
                 mm.SettingRequested += name => Settings.Default[name];

@@ -502,7 +502,15 @@ namespace ProximityServer {
 
     #region Form and Menu Items
     private void frmMain_Load(object sender, EventArgs e) {
+      // Mono raises Load again when ShowApplication makes the window anew; the start-up runs once.
+      if (updater != null) return;
       ToolStripManager.LoadSettings(this, "Toolstrips");
+      // Mono lays out the top toolbar panel only once it exists, a toolbar to a row in tab order,
+      // and sizes it to one row: the menu is put first and the panel is kept as high as its rows.
+      msMain.TabIndex = 0;
+      ToolStripPanel top = tscToolbars.TopToolStripPanel;
+      top.PerformLayout();
+      top.MinimumSize = new Size(0, top.Rows[top.Rows.Length - 1].Bounds.Bottom);
 			msMain.Visible = true;
 			statusStrip1.Visible = true;
 

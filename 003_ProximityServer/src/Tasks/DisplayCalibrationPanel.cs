@@ -48,6 +48,13 @@ namespace ProximityServer.Tasks
             wizard.Show();
         }
 
+        /// <summary>Cancel closes a wizard still open.</summary>
+        protected override void OnCancel()
+        {
+            if (wizard != null) wizard.Dispose();
+            wizard = null;
+        }
+
         /// <summary>
         /// The wizards report the top left corner, the ends of the top and left edges, and the
         /// far corner.
