@@ -31,8 +31,9 @@ namespace ProximityToolkit
 
       // Setup a semi-ray to compare agains the collidible
       Ray ray = new Ray(null, di.Location, di.Direction);
-      // The ray starts at the pointer's location and runs along its direction, so Distance is
-      // measured along the pointing direction and can be negative when the target lies behind.
+      // The ray starts at the pointer's location and runs along its direction, so for a plane the
+      // collision's Distance is measured along the pointing direction and can be negative when
+      // the target lies behind.
       coldet = new CollisionDetails(ray, co);
       // On a NaN distance every other field keeps its default: PointsAt, IsTouching,
       // DisplayCoordinates and LocalCoordinates stay false or null, and Distance itself stays NaN.
@@ -42,9 +43,13 @@ namespace ProximityToolkit
         return;
       }
       
+      // For a sphere the collision gives the gap to its surface (0 on a hit), so the distance is
+      // measured along the pointer to the surface point nearest it, negative behind.
+      distance = co.CollisionObject is Sphere ? (coldet.NearestPoint - ray.Location).DotProduct(ray.Direction.Normalized) : coldet.Distance;
+
       // Touching if it points at the presence and is within the touch distance
       collides = coldet.Collides;
-      istouching = PointsAt && coldet.Distance <= di.TouchDistance;
+      istouching = PointsAt && distance <= di.TouchDistance;
 
       // If we're dealing with a display plane that collides
       if (co is DisplayPlane && coldet.Collides)
@@ -115,14 +120,14 @@ namespace ProximityToolkit
     /// presence B.
     /// </summary>
     [Description("Gets whether Presence A is pointing in the general direction of Presence B.")]
-    public bool PointsToward { get { return coldet.Distance >= 0; } }
+    public bool PointsToward { get { return distance >= 0; } }
 
     /// <summary>
     /// Gets the pointing distance, if applicable,
     /// between PresenceA and PresenceB.
     /// </summary>
     [Description("Gets the pointing distance, if applicable, between PresenceA and PresenceB.")]
-    public double Distance { get { return coldet.Distance; } }
+    public double Distance { get { return distance; } }
     
     /// <summary>
     /// Gets if that distance is close enough to be considered a touch.
@@ -176,6 +181,9 @@ namespace ProximityToolkit
     /// <summary>The screen coordinates.</summary>
     private Point? screencoords = null;
     
+    /// <summary>The pointing distance.</summary>
+    private double distance = double.NaN;
+
     /// <summary>Whether the presence is touching.</summary>
     private bool istouching;
     

@@ -68,8 +68,8 @@ namespace ProximityToolkit
         }
 
         /// <summary>
-        /// Transposes both global transforms before multiplying, so the result is in the row-vector
-        /// form used by GetCoordinate.
+        /// Transposes both global transforms before multiplying, so the result is in row-vector
+        /// form.
         /// </summary>
         public static Matrix GetTransformation(ITransformNode fromsystem, ITransformNode tosystem)
         {
@@ -90,20 +90,20 @@ namespace ProximityToolkit
             else if (local == null)
             { 
 
-                // Coordinates are row vectors multiplied on the left, so this maps root-space
-                // coordinates through the target's global transform.
-                return (coord.ToMatrix() * target.GlobalTransform).ToVector3();
+                // Coordinates are column vectors with the matrix on their left; the inverse of the
+                // target's global transform maps root-space coordinates into the target's frame.
+                return (target.GlobalTransform.Inverse * coord.ToMatrix()).ToVector3();
             }
             else if (target == null)
             {
-                // Maps a local coordinate back to root space through the inverse of the local
-                // node's global transform.
-                return (coord.ToMatrix() * local.GlobalTransform.Inverse).ToVector3();
+                // Maps a local coordinate back to root space through the local node's global
+                // transform.
+                return (local.GlobalTransform * coord.ToMatrix()).ToVector3();
             }
             else // We have a local-relative coordinate, but we want it relative to another target-relative system
             {
                 // Goes through root space: first undo the local frame, then apply the target's.
-                return (coord.ToMatrix() * local.GlobalTransform.Inverse * target.GlobalTransform).ToVector3();
+                return (target.GlobalTransform.Inverse * local.GlobalTransform * coord.ToMatrix()).ToVector3();
             }
 
         } 

@@ -63,6 +63,7 @@ namespace ProximityToolkit.Tests
             Assert.True(crossing.Collides);
             GeometryTests.Near(V(1, 0, 0), crossing.IntersectPoint);
             Assert.False(new Line(null, V(0, 0, 1), V(0, 1, 0)).CollidesWith(new Line(null, V(0, 0, 0), V(1, 0, 0))).Collides);
+            Assert.True(new Line(null, V(0, 0, 0), V(1, 1, 0)).CollidesWith(new Line(null, V(2, 0, 0), V(-1, 1, 0))).Collides);
             var hit = new Ray(null, V(1, 1, 5), V(0, 0, -1)).CollidesWith(Tile(0));
             Assert.True(hit.Collides);
             GeometryTests.Near(V(1, 1, 0), hit.IntersectPoint);

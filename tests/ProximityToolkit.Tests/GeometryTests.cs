@@ -81,6 +81,9 @@ namespace ProximityToolkit.Tests
             var child = new Node(Matrix.Translation(new Vector3(0, 2, 0)), parent);
             Near(new Vector3(1, 2, 0), child.GlobalTransform.Apply(new Vector3()));
             Assert.Equal(4, new Node(null).GlobalTransform.Rows);
+            // The child's origin, (1,2,0) in the room, seen from a node at (0,5,0) turned a quarter about Z.
+            var other = new Node(Matrix.Translation(new Vector3(0, 5, 0)) * Matrix.RotateZ(new Angle(90, AngleUnit.Degrees)));
+            Near(new Vector3(-3, -1, 0), child.GetCoordinate(new Vector3(), other));
         }
 
         private class Node : TransformNodeBase

@@ -96,6 +96,7 @@ public class Setup : ModuleRequest {
             {
                 mm.Load(dir, "*.dll", false);
                 Assert.Equal(new[] { "changed FolderModule.dll", "missing Broken.dll" }, seen.OrderBy(x => x).ToArray());
+                Assert.Equal(1, mm.ChangedModuleCount);
             }
         }
 

@@ -169,6 +169,16 @@ namespace ProximityToolkit.Tests
             Assert.Equal(36.87, rel.Location.InclineAtoB.Degrees, 2);
             Assert.True(rel.Direction.Purpendicular);
             Assert.False(rel.Direction.ATowardsB);
+
+            // Pointing at a presence's volume is measured along the pointer to its surface.
+            pb.ModelCollisionVolume = new ProximityToolkit.Collision.Sphere(null, V(0, 0, 0), 2);
+            pb.LocalTransform = Matrix.Translation(V(4, 3, 0));
+            a.Aim = V(4, 3, 0);
+            Cycle(space, a);
+            Assert.Equal(3, new PointingRelationEventArgs(pa, pb)["front"].Distance, 9);
+            a.Aim = V(-4, -3, 0);
+            Cycle(space, a);
+            Assert.False(new PointingRelationEventArgs(pa, pb)["front"].PointsToward);
         }
 
         [Fact]

@@ -472,11 +472,12 @@ namespace ProximityToolkit.Collision
             m = new Matrix(new double[,] { { diff.X, diff.Y, diff.Z }, { dir1.X, dir1.Y, dir1.Z }, { perp1.X, perp1.Y, perp1.Z } });
             b = m.Determinant() / (perp1mag * perp1mag);
 
-            p1 = line1.Location + line1.Direction * a;
-            p2 = line2.Location + line2.Direction * b;
+            // Rounding to 8 decimals, as in the Point/Line case, lets the closest points of
+            // crossing lines compare equal despite floating-point error.
+            p1 = (line1.Location + line1.Direction * a).Rounded(8);
+            p2 = (line2.Location + line2.Direction * b).Rounded(8);
 
-            // Exact equality of the two closest points. Skew lines give two distinct points and no
-            // collision.
+            // Skew lines give two distinct points and no collision.
             collides = p1.Equals(p2);
             if (line1 is Ray || line1 is LineSegment)
             {

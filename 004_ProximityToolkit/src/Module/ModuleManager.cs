@@ -707,7 +707,7 @@ namespace ProximityToolkit.Module
                     failedmodules.Add(e);
                 else if (e.IsNew)
                     newmodules.Add(e);
-                else if (e.IsModified)
+                else if (!e.IsMissing && e.IsModified)
                     changedmodules.Add(e);
             }
             // The files as found now are what the next start compares with, so a change is
