@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using ProximityToolkit.Module;
 using ProximityToolkit.Presence;
 using Xunit;
@@ -149,6 +150,28 @@ namespace ProximityToolkit.Tests
                 Update(mm, space);
                 Assert.True(space.GetPresence("WhiteHat").IsVisible);
                 GeometryTests.Near(new Vector3(2000, 1700, 1000), Decorator<LocationDecorator>(space, "WhiteHat").Location);
+            });
+        }
+
+        [Fact]
+        public void RefreshingWhileTheUpdaterPollsReconnectsAndThePresencesGoOnUpdating()
+        {
+            Run(true, (mm, space, requests) =>
+            {
+                Log log = new Log();
+                space.PresenceUpdated += (s, p) => log.Add(p.Name);
+                ModuleUpdater updater = new ModuleUpdater(mm, space);
+                updater.RunAsynchronous();
+                ToolStripItem refresh = mm.LoadedModules.First().Module.GetMenuItems().Single(i => i.Text == "Refresh Subjects");
+                for (int i = 0; i < 20; i++)
+                {
+                    // Pencil is in every other frame only, so its updates need the channels read again.
+                    int seen = log.Count("Pencil");
+                    refresh.PerformClick();
+                    Assert.True(Net.WaitFor(() => log.Count("Pencil") > seen + 1), "no updates after refresh " + (i + 1));
+                }
+                updater.Stop();
+                Assert.DoesNotContain(requests, r => r.Label == "Reconnect to Vicon Nexus");
             });
         }
 

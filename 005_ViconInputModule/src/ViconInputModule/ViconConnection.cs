@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Data;
 using System.Net;
 using System.Net.Sockets;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Collections.Generic;
 using ProximityToolkit.Presence;
@@ -146,8 +147,11 @@ namespace ViconInputModule
         /// Used to manually poll the Nexus for updated data. Will throw an exception if AutoPollingEnabled is set to true.
         /// </summary>
         [System.ComponentModel.Description("Used to manually poll the Nexus for updated data. Will throw an exception if AutoPollingEnabled is set to true.")]
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool PollUpdates()
         {
+            // Synchronized, as Connect and Disconnect are: a refresh on the UI thread waits for the
+            // poll under way instead of closing or replacing its stream.
             // Only a missing connection is turned into false. Protocol errors thrown further down
             // still reach the caller.
             try
@@ -253,6 +257,7 @@ namespace ViconInputModule
         /// Called to attempt a connection to the Nexus using the specified IP and Port.
         /// </summary>
         [System.ComponentModel.Description("Called to attempt a connection to the Nexus using the specified IP and Port.")]
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public bool Connect()
         {
             if (IsConnected)
@@ -298,6 +303,7 @@ namespace ViconInputModule
         /// Called to terminate an existing connection to the Nexus.
         /// </summary>
         [System.ComponentModel.Description("Called to terminate an existing connection to the Nexus.")]
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public void Disconnect()
         {
             if (!IsConnected)
