@@ -108,9 +108,11 @@ namespace ProximityPaint
 		{
 			// Exits before the canvas exists, and Paint is only hooked after the canvas is
 			// created, so painting never sees a null bitmap.
+			// Mended: Application.Exit() here disposed the form while Mono's Application.Run was
+			// still showing it (ObjectDisposedException); it is closed once shown instead.
 			if(!presenceManager1.IsStarted)
 			{
-				Application.Exit();
+				BeginInvoke(new MethodInvoker(Close));
 				return;
 			}
 			
@@ -241,8 +243,9 @@ namespace ProximityPaint
 		
 		private void PencilToDisplay_OnUpdated(RelationEventArgs args)
 		{
-			// Mended: updates that came before Form1_Load drew into a canvas not yet made.
-			if(canvas == null) return;
+			// Mended: updates that came before Form1_Load drew into a canvas not yet made, and
+			// those before the hat's first update drew at a canvasloc not yet set.
+			if(canvas == null || canvassize.IsEmpty) return;
 			// front of the wand is the pencil
 			if(pencilfront != null && pencilfront.PointsToward)
 			{

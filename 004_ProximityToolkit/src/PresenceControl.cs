@@ -74,8 +74,13 @@ namespace ProximityToolkit
 		protected override void Dispose(bool disposing)
 		{
 			// Runs on both the disposing and finalizer paths, so the instance leaves the list
-			// either way.
+			// and stops following its presence either way.
 			instances.Remove(this);
+			if (presence != null)
+			{
+				presence.EmbodimentChanged -= presence_EmbodimentChanged;
+				presence.DataUpdated -= presence_DataUpdated;
+			}
 
 			if (disposing && (components != null))
 			{
@@ -315,6 +320,8 @@ namespace ProximityToolkit
 			{
 				presence.EmbodimentChanged += new PresenceHandler(presence_EmbodimentChanged);
 				presence.DataUpdated += new PresenceHandler(presence_DataUpdated);
+				if (Parent is PresenceManager)
+					presence.EmbodimentChanged += new PresenceHandler(((PresenceManager)Parent).p_EmbodimentChanged);
 			}
 		}
 		
@@ -422,6 +429,10 @@ namespace ProximityToolkit
 
 		private void presence_EmbodimentChanged(PresenceBase obj)
 		{
+			// A presence that the server removed is not embodied again: the control follows the
+			// one of its name that the space holds from then on.
+			if (!obj.IsEmbodied && obj == presence)
+				lock (presencelock) Instantiate();
 			InvokeDelegate(
 				StatusChanged
 				, this, new EventArgs());

@@ -459,26 +459,31 @@ namespace ProximityToolkit
 
         private EmbodimentDialog frm;
 
-        private void p_EmbodimentChanged(PresenceBase obj)
+        /// <summary>
+        /// Registered on the presences of this manager's controls. It comes on the network's thread
+        /// and shows the dialog on this manager's, once for the losses that come while it is up.
+        /// </summary>
+        internal void p_EmbodimentChanged(PresenceBase obj)
         {
             // When MaintainEmbodiment is off, losing embodiment has no effect.
-            if (!maintainembody) return;
-
-            if (!obj.IsEmbodied)
+            if (!maintainembody || IsDisposed) return;
+            if (InvokeRequired)
             {
-                isready = false;
-
-                if (frm == null)
-                    frm = new EmbodimentDialog(this);
+                BeginInvoke(new PresenceHandler(p_EmbodimentChanged), obj);
+                return;
             }
+            if (obj.IsEmbodied || !isready) return;
 
-            // The dialog is also shown when a presence regains embodiment. Cancel stops the client
-            // and exits the whole application.
+            isready = false;
+            frm = new EmbodimentDialog(this);
+
+            // Cancel stops the client and exits the whole application.
             if (frm.ShowDialog() == DialogResult.Cancel)
             {
                 Stop();
                 Application.Exit();
             }
+            frm.Dispose();
 
             // This is reached whenever the dialog returns something other than Cancel.
             isready = true;

@@ -119,6 +119,45 @@ namespace ProximityToolkit.Tests
         }
 
         [Fact]
+        public void APresenceThatLeavesIsWaitedForInTheDialogAndFollowedAgainWhenItIsBack()
+        {
+            int port = Net.FreePort();
+            using (ProximityServerConnection server = Serve(port, "Wall"))
+            using (PresenceManager manager = Manager(port))
+            using (System.Windows.Forms.Timer back = new System.Windows.Forms.Timer())
+            {
+                PresenceControl hand = Control(manager, "Hand", PresenceType.Embodiment);
+                Log log = new Log();
+                hand.StatusChanged += (s, e) => log.Add("ready " + hand.IsReady);
+                hand.OnLocationUpdated += (p, l) => log.Add("location " + l.Location);
+                // The hand comes back while the embodiment dialog waits for it.
+                back.Interval = 100;
+                back.Tick += (s, e) =>
+                {
+                    if (!Application.OpenForms.OfType<EmbodimentDialog>().Any()) return;
+                    back.Stop();
+                    log.Add("dialog");
+                    Move(server.Space, "Hand", V(4, 5, 6));
+                };
+
+                try
+                {
+                    Move(server.Space, "Hand", V(1, 2, 3));
+                    Assert.True(Bounded(manager.Start));
+                    PresenceBase first = hand.Presence;
+                    back.Start();
+                    server.Space.RemovePresence("Hand");
+                    Assert.True(Bounded(() => Net.Pump(() => log.Lines.Contains("location " + V(4, 5, 6)) && manager.IsReady)));
+                    Assert.False(first.IsEmbodied);
+                    Assert.True(hand.IsReady);
+                    string[] status = { "ready False", "dialog", "ready True" };
+                    Assert.Equal(status, log.Lines.SkipWhile(l => l != status[0]).Where(l => !l.StartsWith("location")));
+                }
+                finally { Stop(manager); }
+            }
+        }
+
+        [Fact]
         public void ARelationControlReportsWhereAPencilPointsOnADisplay()
         {
             int port = Net.FreePort();

@@ -54,7 +54,9 @@ namespace ProximityToolkit.Tests
                 Assert.True(Net.WaitFor(() => LocationOf(mirror, "Hat") == V(500, 750, 100)));
                 TrackedPresence hat = mirror.GetPresence("Hat");
                 Assert.True(hat.IsEmbodied);
-                IDirectable front = (IDirectable)hat.GetRelationInterface("IDirectable");
+                // The pointer's key may come in after the location's.
+                IDirectable front = null;
+                Assert.True(Net.WaitFor(() => (front = (IDirectable)hat.GetRelationInterface("IDirectable")) != null));
                 Assert.Equal("Front", front.Name);
                 Assert.True(Net.WaitFor(() => front.Location == V(500, 750, 100)));
                 Assert.Equal(V(0, 0, -1), front.Direction);
@@ -62,8 +64,14 @@ namespace ProximityToolkit.Tests
                 PointerArgs pointing = new PointerArgs(front, mirror.GetDisplay("Wall"));
                 Assert.Equal(new Point(480, 270), pointing.DisplayCoordinates.Value);
 
+                Volume desk = server.Space.GetVolume("Desk");
+                foreach (Vector3 v in new[] { V(0, 0, 0), V(1000, 0, 0), V(0, 0, 500) }) desk.Wireframe.AddVertex(v);
+                desk.Wireframe.AddPolygon(new Wireframe.Polygon { Corners = new[] { 0, 1, 2 } });
                 Move(server.Space, V(7, 8, 9));
                 Assert.True(Net.WaitFor(() => LocationOf(mirror, "Hat") == V(7, 8, 9)));
+                Assert.True(Net.WaitFor(() => mirror.HasVolume("Desk") && mirror.GetVolume("Desk").Wireframe.VertexCount == 3));
+                Assert.Equal(desk.Wireframe.Vertices, mirror.GetVolume("Desk").Wireframe.Vertices);
+                Assert.Equal(new[] { 0, 1, 2 }, mirror.GetVolume("Desk").Wireframe.Polygons.Single().Corners);
                 Assert.True(log.Has("updated Hat"));
 
                 server.Space.RemovePresence("Hat");

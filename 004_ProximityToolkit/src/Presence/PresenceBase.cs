@@ -49,6 +49,15 @@ namespace ProximityToolkit.Presence
             SetEmbodied(true);
         }
 
+        /// <summary>
+        /// A presence that the server removed leaves the client's space, no longer embodied.
+        /// </summary>
+        protected override void OnDispatchRemoved()
+        {
+            base.OnDispatchRemoved();
+            SetEmbodied(false);
+        }
+
         protected void SetEmbodied(bool embodied)
         {
             if (isembodied == embodied) return;

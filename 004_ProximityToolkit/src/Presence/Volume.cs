@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using MathNet.Numerics.LinearAlgebra;
 
 namespace ProximityToolkit.Presence
@@ -133,6 +134,24 @@ namespace ProximityToolkit.Presence
             //out of defining mode here.
             if (IsProxy)
                 wireframe.EndDefining();
+        }
+
+        /// <summary>Publishes the wireframe's vertices, and its polygons as their corner indices.</summary>
+        protected override void OnFill(ProximityToolkit.Networking.PresenceDataOutput o)
+        {
+            o["vertices"] = wireframe.Vertices;
+            o["polygons"] = wireframe.Polygons.Select(p => p.Corners).ToArray();
+        }
+
+        /// <summary>Takes the server's vertices and polygons into a client's copy.</summary>
+        protected override void OnReceive(GroupLab.Networking.Map m)
+        {
+            lock (DataLock)
+            {
+                wireframe.Clear();
+                foreach (Vector3 v in (Vector3[])m["vertices"]) wireframe.AddVertex(v);
+                foreach (int[] c in (int[][])m["polygons"]) wireframe.AddPolygon(new Wireframe.Polygon { Corners = c });
+            }
         }
 
         /// <summary>Renders the Presence.</summary>
