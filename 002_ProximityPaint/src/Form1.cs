@@ -106,7 +106,7 @@ namespace ProximityPaint
 		
 		private void Form1_Load(object sender, EventArgs e)
 		{
-			// Exits before the canvas exists, and Paint is only hooked after the canvas is
+			// Closes before the canvas exists, and Paint is only hooked after the canvas is
 			// created, so painting never sees a null bitmap.
 			// Mended: Application.Exit() here disposed the form while Mono's Application.Run was
 			// still showing it (ObjectDisposedException); it is closed once shown instead.
