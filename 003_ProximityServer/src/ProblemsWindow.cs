@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Threading;
 using System.Windows.Forms;
 
 using ProximityToolkit.Module;
@@ -49,6 +50,7 @@ namespace ProximityServer
 
         private ListView list = new ListView();
         private ModuleManager manager = null;
+        private SynchronizationContext ui;
 
         public ProblemPanel()
         {
@@ -59,8 +61,7 @@ namespace ProximityServer
             list.Columns.Add("Description", 260);
             list.ItemActivate += (s, e) => { foreach (ListViewItem i in list.SelectedItems) ((ModuleRequest)i.Tag).Activate(); };
             Controls.Add(list);
-            // Made on the window's thread, so that OnUiThread can tell a module's thread from it.
-            CreateHandle();
+            ui = SynchronizationContext.Current;
         }
 
         public ModuleManager ModuleManager
@@ -92,10 +93,13 @@ namespace ProximityServer
             return n;
         }
 
-        /// <summary>Requests come from the modules' threads; the list changes on its own thread.</summary>
+        /// <summary>
+        /// Requests come from the modules' threads; the list changes on the thread that made it
+        /// (InvokeRequired cannot tell before the window is first shown).
+        /// </summary>
         private void OnUiThread(MethodInvoker call)
         {
-            if (InvokeRequired) BeginInvoke(call);
+            if (SynchronizationContext.Current != ui) ui.Post(delegate { call(); }, null);
             else call();
         }
 

@@ -413,18 +413,17 @@ namespace ProximityServer {
 
 		public void HideApplication() {
 			// The toolstrip layout is saved before hiding, and the window state is remembered so
-			// ShowApplication can restore it.
+			// ShowApplication can restore it. ShowInTaskbar is left alone: under Mono setting it
+			// makes the window anew, which raises Load (the start-up) again.
 			ToolStripManager.SaveSettings(this, "Toolstrips");
 			this.prevstate = this.WindowState;
 			this.WindowState = FormWindowState.Minimized;
 			this.niTray.Visible = true;
-			this.ShowInTaskbar = false;
 			this.Hide();
 		}
 
 		public void ShowApplication() {
 			this.Show();
-			this.ShowInTaskbar = true;
 			this.niTray.Visible = false;
 			this.WindowState = prevstate;
 			inputTree1.RestoreView();
@@ -502,8 +501,6 @@ namespace ProximityServer {
 
     #region Form and Menu Items
     private void frmMain_Load(object sender, EventArgs e) {
-      // Mono raises Load again when ShowApplication makes the window anew; the start-up runs once.
-      if (updater != null) return;
       ToolStripManager.LoadSettings(this, "Toolstrips");
       // Mono lays out the top toolbar panel only once it exists, a toolbar to a row in tab order,
       // and sizes it to one row: the menu is put first and the panel is kept as high as its rows.
