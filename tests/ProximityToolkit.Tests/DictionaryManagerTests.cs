@@ -79,7 +79,8 @@ namespace ProximityToolkit.Tests
                     host.Stop(true);
                     Assert.True(Net.WaitFor(() => log.Count("lost") == round));
                     Assert.True(client.IsRetrying);
-                    Assert.Equal(ConnectionStatus.Reconnecting, client.Dictionary.Status);
+                    // The retry begins once every handler of the loss has returned.
+                    Assert.True(Net.WaitFor(() => client.Dictionary.Status == ConnectionStatus.Reconnecting));
                     host.Start(Net.Ip, port, true);
                     host.AddKey("/k", round + 1);   // the retry (after 1 s) brings the host's state
                     Assert.True(Net.WaitFor(() => log.Count("reconnected") == round));
