@@ -1,6 +1,7 @@
 namespace ProximityToolkit.Visualization
 {
     using System.Drawing;
+    using System.Drawing.Imaging;
     using System.ComponentModel;
     using System.Windows.Forms;
     using CsGL.OpenGL;
@@ -49,10 +50,17 @@ namespace ProximityToolkit.Visualization
         public void LoadTexture(Bitmap texture)
         {
             uint[] texarr2, texarr = new uint[1];
-            texarr[0] = (uint)texture.GetHbitmap().ToInt32();
             texarr2 = texarr;
             GL.glGenTextures(1, texarr2);
             OpenGL.glBindTexture(OpenGL.GL_TEXTURE_2D, (uint)texarr2[0]);
+            // 32bpp ARGB lies in memory as B, G, R, A with no row padding.
+            BitmapData data = texture.LockBits(new Rectangle(0, 0, texture.Width, texture.Height),
+                ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
+            OpenGL.glTexImage2D(OpenGL.GL_TEXTURE_2D, 0, (int)OpenGL.GL_RGBA, data.Width, data.Height, 0,
+                OpenGL.GL_BGRA_EXT, OpenGL.GL_UNSIGNED_BYTE, data.Scan0);
+            texture.UnlockBits(data);
+            // Without mipmaps the default minifying filter leaves the texture incomplete.
+            OpenGL.glTexParameteri(OpenGL.GL_TEXTURE_2D, OpenGL.GL_TEXTURE_MIN_FILTER, (int)OpenGL.GL_LINEAR);
 
             return;
         }

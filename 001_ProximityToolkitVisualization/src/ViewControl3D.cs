@@ -52,7 +52,8 @@ namespace ProximityToolkit.Visualization
             protected override void InitGLContext()
             {                
                 OpenGL.glShadeModel(OpenGL.GL_SMOOTH);
-                OpenGL.glClearColor(0, 0, 0, 0.5f);
+                // The docked view takes its back colour from the outer control.
+                OpenGL.glClearColor(this.BackColor.R / 255f, this.BackColor.G / 255f, this.BackColor.B / 255f, 0.5f);
                 OpenGL.glClearDepth(1.0);
                 OpenGL.glEnable(OpenGL.GL_DEPTH_TEST);
                 // LEQUAL rather than LESS lets a shape drawn again at the same depth still pass
@@ -68,7 +69,7 @@ namespace ProximityToolkit.Visualization
                 base.OnSizeChanged(e);
 
                 Size size = this.Size;
-                double aspectRatio = (double)size.Width / (double)size.Height;
+                double aspectRatio = (double)size.Width / (double)Math.Max(1, size.Height);
 
                 // Uses a 45° vertical field of view. The mode is switched back to MODELVIEW with
                 // identity loaded, so later drawing calls act on the model-view matrix.
@@ -89,7 +90,7 @@ namespace ProximityToolkit.Visualization
                 this.far = far;
 
                 Size size = this.Size;
-                double aspectRatio = (double)size.Width / (double)size.Height;
+                double aspectRatio = (double)size.Width / (double)Math.Max(1, size.Height);
 
                 OpenGL.glMatrixMode(OpenGL.GL_PROJECTION);
                 OpenGL.glLoadIdentity();
@@ -199,7 +200,7 @@ namespace ProximityToolkit.Visualization
         {
             if (!Application.ExecutablePath.EndsWith("devenv.exe"))
             {
-                OpenGL.glClearColor(0, 0, 0, 0.5f);
+                OpenGL.glClearColor(this.BackColor.R / 255f, this.BackColor.G / 255f, this.BackColor.B / 255f, 0.5f);
             }
         }
         

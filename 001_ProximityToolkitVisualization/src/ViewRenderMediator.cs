@@ -373,7 +373,7 @@ namespace ProximityToolkit.Visualization
 
         public void FillCircle(System.Single radius)
         {
-            OpenGL.glBegin(OpenGL.GL_POLYGON);
+            OpenGL.glBegin(OpenGL.GL_TRIANGLE_FAN);
 
             // A centre vertex plus rim points at 0, 5, …, 360°, 73 of them. Going through 360
             // closes the rim onto its starting point.

@@ -19,10 +19,15 @@ namespace CsGL.OpenGL
         public const uint GL_PERSPECTIVE_CORRECTION_HINT = 0x0C50;
         public const uint GL_TEXTURE_2D = 0x0DE1;
         public const uint GL_NICEST = 0x1102;
+        public const uint GL_UNSIGNED_BYTE = 0x1401;
         public const uint GL_MODELVIEW = 0x1700;
         public const uint GL_PROJECTION = 0x1701;
+        public const uint GL_RGBA = 0x1908;
         public const uint GL_SMOOTH = 0x1D01;
+        public const uint GL_LINEAR = 0x2601;
+        public const uint GL_TEXTURE_MIN_FILTER = 0x2801;
         public const uint GL_COLOR_BUFFER_BIT = 0x4000;
+        public const uint GL_BGRA_EXT = 0x80E1;
 
         public static void glViewport(int x, int y, int width, int height) { }
         public static void glClear(uint mask) { }
@@ -41,6 +46,9 @@ namespace CsGL.OpenGL
         public static void glRotated(double angle, double x, double y, double z) { }
         public static void glScaled(double x, double y, double z) { }
         public static void glBindTexture(uint target, uint texture) { }
+        public static void glTexImage2D(uint target, int level, int internalformat, int width, int height, int border,
+            uint format, uint type, System.IntPtr pixels) { }
+        public static void glTexParameteri(uint target, uint pname, int param) { }
         public static void glColor3ub(byte red, byte green, byte blue) { }
         public static void glPointSize(float size) { }
         public static void glLineWidth(float width) { }
