@@ -263,9 +263,11 @@ namespace ProximityPaint
 					// a dot, instead of a line from the last stroke's end.
 					if(firstpoint) { lastpoint = truecoords; firstpoint = false; }
 					
-					Graphics g = Graphics.FromImage(canvas);
-					g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-					g.DrawLine(drawingpen, truecoords, lastpoint);
+					using(Graphics g = Graphics.FromImage(canvas))
+					{
+						g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+						g.DrawLine(drawingpen, truecoords, lastpoint);
+					}
 					lastpoint = truecoords;
 				}
 				else
@@ -288,9 +290,12 @@ namespace ProximityPaint
 					// The eraser radius follows the same rule over the back range. A distance of
 					// 325 gives 3 + (325 / 650 * 150) = 78.
 					int eraseradius = (int)(MIN_PEN_WIDTH + (float)((WAND_BACK_HOVER - args.ProxemicPointing["Backward"].Distance) / WAND_BACK_HOVER * PEN_VARIANCE));
-					Graphics g = Graphics.FromImage(canvas);
-					g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
-					g.FillEllipse(new SolidBrush(CANVAS_COLOR), new Rectangle(truecoords.X - eraseradius, truecoords.Y - eraseradius, eraseradius * 2, eraseradius * 2));
+					using(Graphics g = Graphics.FromImage(canvas))
+					using(SolidBrush eraser = new SolidBrush(CANVAS_COLOR))
+					{
+						g.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
+						g.FillEllipse(eraser, new Rectangle(truecoords.X - eraseradius, truecoords.Y - eraseradius, eraseradius * 2, eraseradius * 2));
+					}
 				}
 				
 				// back of the wand is also a really big backspace for tapping down
@@ -298,7 +303,7 @@ namespace ProximityPaint
 				{
 					// A reported touch or a distance under 25 wipes the whole canvas, not just the
 					// eraser area.
-					Graphics.FromImage(canvas).Clear(CANVAS_COLOR);
+					using(Graphics g = Graphics.FromImage(canvas)) g.Clear(CANVAS_COLOR);
 					SoundPlayer sound = new SoundPlayer(Properties.Resources.click);
 					sound.Play();
 				}
