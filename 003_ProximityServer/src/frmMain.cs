@@ -383,8 +383,9 @@ namespace ProximityServer {
           screenimage[screen.DeviceName].Dispose();
           screenimage[screen.DeviceName] = null;
         }
-        screenimage[screen.DeviceName] =
-          new Bitmap((Bitmap)desktop.Clone(screen.Bounds, desktop.PixelFormat), 256, 256);
+        using (Bitmap part = desktop.Clone(screen.Bounds, desktop.PixelFormat)) {
+          screenimage[screen.DeviceName] = new Bitmap(part, 256, 256);
+        }
       }
       desktop.Dispose();
       desktop = null;
@@ -392,6 +393,7 @@ namespace ProximityServer {
 
     private void SetDataDisplay(object value) {
       this.txtDataValue.Text = "";
+      if (value == null) return;
       this.txtDataValue.SelectionFont = new Font(txtDataValue.Font, FontStyle.Italic);
       this.txtDataValue.SelectionColor = Color.Purple;
       this.txtDataValue.AppendText(value.GetType().Name + "\n");

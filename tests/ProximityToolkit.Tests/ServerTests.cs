@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.CSharp;
 using ProximityServer;
+using ProximityServer.Controls;
 using ProximityToolkit.Module;
 using ProximityToolkit.Networking;
 using ProximityToolkit.Presence;
@@ -178,6 +179,26 @@ static class Starter {
                 Net.Field<ProximityServerConnection>(form, "dictman").AddKey("/note", 1);
                 Call(form, "btnRecord_Click");
                 Assert.True(play.Enabled);
+            }
+        }
+
+        [Fact]
+        public void TheTreeShowsTheDevicesAlreadyInItsSpaceAndTakesTheSpaceAgain()
+        {
+            ProximitySpace space = new ProximitySpace();
+            space.GetDisplay("Wall");
+            space.GetDevice("Camera");
+            space.GetPresence("Pen").GetDecorator(typeof(PointerDecorator));
+            using (ModuleManager mm = new ModuleManager())
+            using (ModuleList icons = new ModuleList { ModuleManager = mm })
+            using (InputTree tree = new InputTree())
+            {
+                Assert.Equal(new Size(16, 16), ModuleIconCache.SmallIcons.ImageSize);
+                tree.Space = space;
+                tree.Space = space;
+                TreeNode room = Net.Field<TreeView>(tree, "tvInputs").Nodes.Cast<TreeNode>().Single();
+                Assert.Equal("Wall", room.Nodes[0].Nodes.Cast<TreeNode>().Single().Text);
+                Assert.Equal("Camera", room.Nodes[2].Nodes.Cast<TreeNode>().Single().Text);
             }
         }
 

@@ -209,7 +209,9 @@ namespace ProximityServer.Controls
 			else
 			{
 				this.btnCapture.Text = curcount.ToString();
+				Font old = this.btnCapture.Font;
 				this.btnCapture.Font = curcount > 9 ? new Font(this.Font.FontFamily, 6) : new Font(this.Font.FontFamily, 8);
+				old.Dispose();
 			}            
         }
 

@@ -249,6 +249,7 @@ namespace ProximityServer.Controls
                     space.DeviceRemoved -= new SpaceDeviceHandler(space_DeviceRemoved);
 
                     this.tvInputs.Nodes.Clear();
+                    nodes.Clear();
                 }
 
                 // Assigning null leaves an empty, unsubscribed tree.
@@ -347,6 +348,11 @@ namespace ProximityServer.Controls
             tnDevice.SelectedImageIndex = tnDevice.ImageIndex;
             // don't allow the user to select/edit this node
             tnDevice.ForeColor = Color.Gray;
+
+            foreach (CaptureDevice cd in space.Devices)
+            {
+                AddPresence(cd);
+            }
 
             // The Presences group is created after this call. It opens only when AddPresence
             // places a presence under it, so it stays collapsed while there are none.

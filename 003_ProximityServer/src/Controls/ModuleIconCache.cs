@@ -44,7 +44,7 @@ namespace ProximityServer.Controls {
         }
 
         /// <summary>
-        /// An ImageList component containing all of the medium (16x16) icons.
+        /// An ImageList component containing all of the small (16x16) icons.
         /// </summary>
         [Description("An ImageList component containing all of the small (16x16) icons.")]
         public static ImageList SmallIcons {

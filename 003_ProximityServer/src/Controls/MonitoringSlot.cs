@@ -167,7 +167,7 @@ namespace ProximityServer.Controls {
 				// A value whose type equals valuetype or derives from it passes. An interface
 				// given as valuetype never matches, because IsSubclassOf follows only base
 				// classes.
-				return (p.Value.GetType() == this.valuetype) || (p.Value.GetType().IsSubclassOf(this.valuetype));
+				return p.Value != null && ((p.Value.GetType() == this.valuetype) || (p.Value.GetType().IsSubclassOf(this.valuetype)));
 			} else if (ipn is PresenceBase) {
 				PresenceBase pb = (PresenceBase)ipn;
 
