@@ -6,13 +6,16 @@ using System.Linq;
 using System.Windows.Forms;
 using ProximityToolkit.Module;
 using ProximityToolkit.Presence;
+using ViconInputModule;
+using ViconInputModule.Data;
 using Xunit;
 
 namespace ProximityToolkit.Tests
 {
     /// <summary>
     /// The motion-capture module as the server runs it: loaded from a folder, fed by the tracker
-    /// stand-in over loopback, updating a space between BeginUpdate and EndUpdate.
+    /// stand-in over loopback, updating a space between BeginUpdate and EndUpdate; and its data
+    /// processor fed by the test in place of the tracker.
     /// </summary>
     public class ViconModuleTests
     {
@@ -90,6 +93,25 @@ namespace ProximityToolkit.Tests
         private static T Decorator<T>(ProximitySpace space, string presence)
         {
             return (T)space.GetPresence(presence).GetDecorator(typeof(T));
+        }
+
+        /// <summary>Gives a data processor the channels and frames of a test, in place of the tracker.</summary>
+        private class Source : IViconDataSource
+        {
+            public event ViconDataNotifyHandler DataReceived;
+            public event ViconSchemaNotifyHandler SchemaReceived;
+
+            public void Send(IEnumerable<string> channels) { SchemaReceived(channels.ToArray()); }
+
+            public void Send(params double[] frame) { DataReceived(frame, false); }
+        }
+
+        private static ViconInputModule.ViconInputModule Module(List<ModuleRequest> requests)
+        {
+            ViconInputModule.ViconInputModule module = new ViconInputModule.ViconInputModule();
+            module.Initialize("");
+            module.RequestRaised += requests.Add;
+            return module;
         }
 
         [Fact]
@@ -173,6 +195,49 @@ namespace ProximityToolkit.Tests
                 updater.Stop();
                 Assert.DoesNotContain(requests, r => r.Label == "Reconnect to Vicon Nexus");
             });
+        }
+
+        [Fact]
+        public void ASegmentWithoutAJointOrWithTwoMarkersIsUpdatedAndTheSubjectTellsWhenItIsSeen()
+        {
+            // The Arm segment has a joint but two markers; the Hand segment in it has no joint.
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "vsk-" + Guid.NewGuid().ToString("N"))).FullName;
+            File.WriteAllText(Path.Combine(dir, "Arm.vsk"), "<KinematicModel><Skeleton><Segment NAME='Arm'><JointFree NAME='World_Arm'/><Segment NAME='Hand'/></Segment></Skeleton>"
+                + "<MarkerSet><Markers><Marker NAME='Elbow' SEGMENT='Arm'/><Marker NAME='Wrist' SEGMENT='Arm'/><Marker NAME='Knuckle' SEGMENT='Hand'/></Markers></MarkerSet></KinematicModel>");
+            ViconInputModule.ViconInputModule module = Module(new List<ModuleRequest>());
+            module.Settings["vskpath"] = dir;
+            Source source = new Source();
+            ViconDataProcessor processor = new ViconDataProcessor(module) { DataSource = source };
+            source.Send(Channels("Arm", "Elbow", "Wrist", "Knuckle").Concat(new[] { "Arm:Hand <A-X>" }));
+            ViconSubject arm = processor.Subjects.Single();
+            int changes = 0;
+            arm.VisibleChanged += (s, e) => changes++;
+
+            source.Send(1000, 0, 0, 1000, 300, 0, 1000, 400, 0, 0, 0, 0, 0, 0, 0, 0);
+            Assert.True(arm.IsVisible);
+            Assert.Equal(0, arm.Segments["hand"].Angle.Degrees);
+            GeometryTests.Near(new Vector3(1, 0, 0), arm.Segments["hand"].Axis);
+            ProximitySpace space = new ProximitySpace();
+            space.BeginUpdate();
+            module.UpdateFromSubject(space, arm);
+            space.EndUpdate();
+            GeometryTests.Near(new Vector3(400, 0, 1000), Decorator<MarkerDecorator>(space, "Arm").GetMarker("Knuckle").Location);
+
+            source.Send(Enumerable.Repeat(double.NaN, 16).ToArray());
+            Assert.False(arm.IsVisible);
+            Assert.Equal(2, changes);
+        }
+
+        [Fact]
+        public void ANexusThatExitsRaisesTheLaunchRequest()
+        {
+            List<ModuleRequest> requests = new List<ModuleRequest>();
+            ViconInputModule.ViconInputModule module = Module(requests);
+            Process nexus = StartNexus(Net.FreePort());
+            module.NexusProcess = nexus;
+            nexus.Kill();
+            Assert.True(Net.WaitFor(() => requests.Any(r => r.Label == "Launch Vicon Nexus")));
+            Assert.Null(module.NexusProcess);
         }
 
         [Fact]

@@ -314,7 +314,8 @@ namespace ViconInputModule
                                 else if (subject.Segments.ContainsKey(tag.Marker.ToLower()))
                                 {
                                     ViconSegment segment = subject.Segments[tag.Marker.ToLower()];
-                                    segment.RootJoint.AddTag(tag);
+                                    if (segment.RootJoint != null)
+                                        segment.RootJoint.AddTag(tag);
                                 }
                                 else if (subject.Joints.ContainsKey(tag.Marker.ToLower()))
                                 {

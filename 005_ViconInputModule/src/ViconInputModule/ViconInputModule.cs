@@ -179,9 +179,10 @@ namespace ViconInputModule
                 // set the orientation over root
                 OrientationDecorator orientation = p.GetDecorator(typeof(OrientationDecorator)) as OrientationDecorator;
                 // Orientation is given by two edge vectors, from root marker 0 to marker 1 and
-                // from root marker 0 to marker 2. The root segment must therefore carry at least
-                // three markers.
-                orientation.Update(args, LocalTransform.Apply(sub.RootSegment.Markers[1].Location - sub.RootSegment.Markers[0].Location), LocalTransform.Apply(sub.RootSegment.Markers[2].Location - sub.RootSegment.Markers[0].Location));
+                // from root marker 0 to marker 2, so a root segment with fewer than three markers
+                // gives none.
+                if (sub.RootSegment.Markers.Count >= 3)
+                    orientation.Update(args, LocalTransform.Apply(sub.RootSegment.Markers[1].Location - sub.RootSegment.Markers[0].Location), LocalTransform.Apply(sub.RootSegment.Markers[2].Location - sub.RootSegment.Markers[0].Location));
             
                 // set the displays
                 if (sub.Skeleton.DisplayCount > 0 && sub.RootSegment.IsVisible)
@@ -313,8 +314,8 @@ namespace ViconInputModule
         protected override void OnBegin()
         {
             // decide if we need to launch the nexus
-            NexusProblem nexusproblem = null;
-            ConnectionProblem connproblem = null;
+            nexusproblem = null;
+            connproblem = null;
             // GetProcessesByName expects the name without the extension, so "Nexus.exe" becomes
             // "Nexus".
             Process[] processes = Process.GetProcessesByName(NexusExecutableName.Replace(".exe", ""));

@@ -40,13 +40,13 @@ namespace ViconInputModule.Data {
     /// <summary>Returns the angle of the subject object.</summary>
     [Description("The angle of the segment, relative to the Angle Axis.")]
     public Angle Angle {
-      get { return rootjoint.PrimaryAngle; }
+      get { return (rootjoint != null)? rootjoint.PrimaryAngle: new Angle(); }
     }
 
     /// <summary>Returns the rotation axis of the segment.</summary>
     [Description("Returns a normalized vector representing the axis of the angle.")]
     public Vector3 Axis {
-      get { return rootjoint.RotationAxis; }
+      get { return (rootjoint != null)? rootjoint.RotationAxis: new Vector3(1, 0, 0); }
     }
 
     /// <summary>Returns the angle between the subject and the ground.</summary>
@@ -147,9 +147,9 @@ namespace ViconInputModule.Data {
         this.isvisible = this.isvisible && (!m.IsRequired || (m.IsRequired && m.IsVisible));
         if (m.IsVisible) markerstrength++;
       }
-      // Confidence is the share of markers seen, e.g. 3 of 4 visible gives 0.75. With no markers
-      // this divides zero by zero and gives NaN rather than throwing.
-      this.confidence = (float)markerstrength / (float)this.markers.Count;
+      // Confidence is the share of markers seen, e.g. 3 of 4 visible gives 0.75; with no markers
+      // it is 0.
+      this.confidence = (this.markers.Count > 0)? (float)markerstrength / (float)this.markers.Count: 0;
 
       //Update the transform matrix
       if (rootjoint != null) {
@@ -177,10 +177,10 @@ namespace ViconInputModule.Data {
             break;
         }
 
-        // Orientation and location need the first three markers by insertion order, so the segment
-        // must have at least three, or the index read throws. When any of them is unseen, angles,
-        // location and pointers keep their previous values.
-        if (this.markers[0].IsVisible && this.markers[1].IsVisible && this.markers[2].IsVisible) {
+        // Orientation and location need the first three markers by insertion order. When the
+        // segment has fewer, or any of them is unseen, angles, location and pointers keep their
+        // previous values.
+        if (this.markers.Count >= 3 && this.markers[0].IsVisible && this.markers[1].IsVisible && this.markers[2].IsVisible) {
           //Update the tait-bryan angles using a directional unit vector
           Angle theincline, theazimuth, theroll;
           // Two vectors from marker 0 to markers 1 and 2 fix a plane, from which incline, azimuth
@@ -210,6 +210,8 @@ namespace ViconInputModule.Data {
             );
             p.FinishUpdate();
           }
+        } else {
+          foreach (ViconPointer p in this.Pointers) p.FinishUpdate();
         }
       } else {
         this.localtransform = Matrix.Identity(4);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Drawing;
+using System.Globalization;
 using ProximityToolkit;
 using System.Xml;
 
@@ -61,9 +62,8 @@ namespace ViconInputModule.Data
 
         public int MarkerCount
         {
-            // Counts every child node of Markers, so comments or other nodes there also count
-            // against the subject's marker count.
-            get { return xdoc["KinematicModel"]["MarkerSet"]["Markers"].ChildNodes.Count; }
+            // Counts the child elements of Markers; comments and other nodes there do not count.
+            get { return xdoc["KinematicModel"]["MarkerSet"]["Markers"].SelectNodes("*").Count; }
         }
 
         public int SegmentCount
@@ -104,7 +104,7 @@ namespace ViconInputModule.Data
             // Splits on single spaces without removing empty entries, so doubled spaces shift the
             // components and break parsing.
             string[] vals = s.Split(new char[] { ' ' });
-            return new Vector3(Double.Parse(vals[0]), Double.Parse(vals[1]), Double.Parse(vals[2]));
+            return new Vector3(Double.Parse(vals[0], CultureInfo.InvariantCulture), Double.Parse(vals[1], CultureInfo.InvariantCulture), Double.Parse(vals[2], CultureInfo.InvariantCulture));
         }
 
         private Color ParseRGB(string value)
@@ -122,7 +122,7 @@ namespace ViconInputModule.Data
         /// </summary>
         private XmlElement GetMarkerData(string key)
         {
-            foreach (XmlElement el in xdoc["KinematicModel"]["MarkerSet"]["Markers"].ChildNodes)
+            foreach (XmlElement el in xdoc["KinematicModel"]["MarkerSet"]["Markers"].SelectNodes("*"))
                 if (el.Attributes["NAME"].InnerText.Equals(key))
                     return el;
             return null;
@@ -176,12 +176,12 @@ namespace ViconInputModule.Data
                     if (bounds != null && inertia != null && masscentre != null)
                     {
                         ret = new ViconSegment.ViconSkeletonSegmentParameters(
-                             new Vector3(Double.Parse(bounds[0]), Double.Parse(bounds[1]), Double.Parse(bounds[2])),
-                             new Vector3(Double.Parse(bounds[3]), Double.Parse(bounds[4]), Double.Parse(bounds[5])),
+                             new Vector3(Double.Parse(bounds[0], CultureInfo.InvariantCulture), Double.Parse(bounds[1], CultureInfo.InvariantCulture), Double.Parse(bounds[2], CultureInfo.InvariantCulture)),
+                             new Vector3(Double.Parse(bounds[3], CultureInfo.InvariantCulture), Double.Parse(bounds[4], CultureInfo.InvariantCulture), Double.Parse(bounds[5], CultureInfo.InvariantCulture)),
                              el.Attributes["CONTEXT"].InnerText,
-                             new Vector3(Double.Parse(inertia[0]), Double.Parse(inertia[1]), Double.Parse(inertia[2])),
-                             Double.Parse(el.Attributes["MASS"].InnerText),
-                             new Vector3(Double.Parse(masscentre[0]), Double.Parse(masscentre[1]), Double.Parse(masscentre[2])));
+                             new Vector3(Double.Parse(inertia[0], CultureInfo.InvariantCulture), Double.Parse(inertia[1], CultureInfo.InvariantCulture), Double.Parse(inertia[2], CultureInfo.InvariantCulture)),
+                             Double.Parse(el.Attributes["MASS"].InnerText, CultureInfo.InvariantCulture),
+                             new Vector3(Double.Parse(masscentre[0], CultureInfo.InvariantCulture), Double.Parse(masscentre[1], CultureInfo.InvariantCulture), Double.Parse(masscentre[2], CultureInfo.InvariantCulture)));
 
                     }
                     return ret;
@@ -219,9 +219,9 @@ namespace ViconInputModule.Data
                     p = new ViconSkeletonParameter(
                         cnode.Attributes["NAME"].InnerText,
                         cnode.Attributes["HIDDEN"] != null && cnode.Attributes["HIDDEN"].InnerText == "1",
-                        Double.Parse(cnode.Attributes["PRIOR"].InnerText),
-                        Double.Parse(cnode.Attributes["SD"].InnerText),
-                        Double.Parse(cnode.Attributes["VALUE"].InnerText));
+                        Double.Parse(cnode.Attributes["PRIOR"].InnerText, CultureInfo.InvariantCulture),
+                        Double.Parse(cnode.Attributes["SD"].InnerText, CultureInfo.InvariantCulture),
+                        Double.Parse(cnode.Attributes["VALUE"].InnerText, CultureInfo.InvariantCulture));
                     parameters.Add(p);
                 }
             }
@@ -229,7 +229,7 @@ namespace ViconInputModule.Data
         }
 
         /// <summary>
-        /// Replaces quoted names such as 'Len' with the value formatted by the current culture,
+        /// Replaces quoted names such as 'Len' with the value formatted in the invariant culture,
         /// which Double.Parse later reads with the same culture.
         /// </summary>
         private string ReplaceParameters(string s)
@@ -238,7 +238,7 @@ namespace ViconInputModule.Data
             {
                 // Replacement runs in file order, so a name whose quoted form contains another
                 // name's quoted form is never affected partway.
-                s = s.Replace("'" + p.Name + "'", p.Value.ToString());
+                s = s.Replace("'" + p.Name + "'", p.Value.ToString(CultureInfo.InvariantCulture));
             }
             return s;
         }
@@ -358,7 +358,7 @@ namespace ViconInputModule.Data
                 pd.direction = VectorFromAttribute(c, "DIRECTION");
                 // TOUCHDISTANCE is parsed directly, so it cannot use parameter names, unlike
                 // POSITION and DIRECTION.
-                pd.touchdistance = Double.Parse(c.Attributes["TOUCHDISTANCE"].InnerText);
+                pd.touchdistance = Double.Parse(c.Attributes["TOUCHDISTANCE"].InnerText, CultureInfo.InvariantCulture);
                 pd.color = ParseRGB(c.Attributes["RGB"].InnerText);
 
                 p = new ViconPointer(seg,pd);

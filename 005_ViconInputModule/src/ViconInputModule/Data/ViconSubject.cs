@@ -214,7 +214,7 @@ namespace ViconInputModule.Data {
     /// <summary>Goes through each item and does calculations.</summary>
     protected override void OnEndUpdate() {
       //Update markers
-      this.isvisible = false;
+      bool visible = false;
 
       // The subject is visible if any marker is visible, unlike a segment, which needs all of its
       // required markers.
@@ -223,10 +223,11 @@ namespace ViconInputModule.Data {
         // Markers end their update first because segment visibility, confidence and orientation
         // read marker state.
         m.EndUpdate();
-        this.isvisible = this.isvisible || m.IsVisible;
+        visible = visible || m.IsVisible;
         if (m.IsVisible) markerstrength++;
       }
-      this.confidence = (float)markerstrength / (float)this.markers.Count;
+      this.confidence = (this.markers.Count > 0)? (float)markerstrength / (float)this.markers.Count: 0;
+      this.SetVisible(visible);
       //Update segments
       foreach (ViconSegment s in this.Segments) { 
         s.EndUpdate();
