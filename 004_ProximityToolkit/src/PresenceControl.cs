@@ -19,8 +19,8 @@ namespace ProximityToolkit
 		/// </summary>
 		internal PresenceBase presence;
 		/// <summary>
-		/// Guards only the lazy creation in the Presence getter and PresenceManager_Started;
-		/// PresenceName's setter disposes and clears presence without taking this lock.
+		/// Guards the lazy creation in the Presence getter and PresenceManager_Started, and
+		/// PresenceName's setter that disposes and clears presence.
 		/// </summary>
 		private object presencelock = new object();
 
@@ -74,8 +74,10 @@ namespace ProximityToolkit
 		protected override void Dispose(bool disposing)
 		{
 			// Runs on both the disposing and finalizer paths, so the instance leaves the list
-			// and stops following its presence either way.
+			// and stops following its presence and the manager either way.
 			instances.Remove(this);
+			PresenceManager.Started -= new EventHandler(PresenceManager_Started);
+			PresenceManager.Stopped -= new EventHandler(PresenceManager_Stopped);
 			if (presence != null)
 			{
 				presence.EmbodimentChanged -= presence_EmbodimentChanged;
@@ -123,12 +125,15 @@ namespace ProximityToolkit
 				// event handlers go away with the disposed object.
 				if (name != value)
 				{
-					if (presence != null)
+					lock (presencelock)
 					{
-						presence.Dispose();
-						presence = null;
+						if (presence != null)
+						{
+							presence.Dispose();
+							presence = null;
+						}
+						name = value;
 					}
-					name = value;
 					UpdateUI();
 					InvokeDelegate(
 						DetailsChanged
@@ -327,6 +332,9 @@ namespace ProximityToolkit
 		
 		private void NotifyProximityData()
 		{
+			// The presence is read once, as PresenceName may clear it on another thread meanwhile.
+			PresenceBase presence = this.presence;
+			if (presence == null) return;
 			// Each relation interface is queried only when that event has subscribers, so
 			// unsubscribed relations cost nothing.
 			PresenceEventArgs args = new PresenceEventArgs(presence, monitor);

@@ -122,6 +122,13 @@ namespace ProximityToolkit
             // Stops without waiting, so disposing does not block on the connection closing.
             if (isstarted)
                 dictman.Stop(false);
+            // The static events would otherwise keep reaching this disposed control.
+            ConnectionDropped -= new EventHandler(PresenceManager_ConnectionDropped);
+            ReadyChanged -= new EventHandler(PresenceManager_ReadyChanged);
+            Started -= new EventHandler(PresenceManager_Started);
+            Stopped -= new EventHandler(PresenceManager_Stopped);
+            Updated -= new EventHandler(PresenceManager_Updated);
+            Updating -= new EventHandler(PresenceManager_Updating);
 
             if (disposing && (components != null)) {
                 components.Dispose();
@@ -269,6 +276,9 @@ namespace ProximityToolkit
         public void Stop(bool wait)
         {
             dictman.Stop(wait);
+            isstarted = false;
+            isready = false;
+            InvokeDelegate(Stopped, this, new EventArgs());
         }
 
         #endregion
@@ -485,8 +495,8 @@ namespace ProximityToolkit
             }
             frm.Dispose();
 
-            // This is reached whenever the dialog returns something other than Cancel.
-            isready = true;
+            // Ready again unless Cancel stopped the client.
+            isready = isstarted;
         }
 
         private void PresenceManager_ControlAdded(object sender, ControlEventArgs e)

@@ -158,6 +158,30 @@ namespace ProximityToolkit.Tests
         }
 
         [Fact]
+        public void AStoppedManagerIsNoLongerStartedAndADisposedOneHearsNoMore()
+        {
+            int port = Net.FreePort();
+            using (ProximityServerConnection server = Serve(port, "Wall"))
+            using (PresenceManager manager = Manager(port))
+            {
+                Control(manager, "Hand", PresenceType.Embodiment);
+                Log log = new Log();
+                manager.OnStopped += (s, e) => log.Add("stopped");
+                PresenceManager gone = new PresenceManager();
+                gone.OnStarted += (s, e) => log.Add("gone started");
+                gone.OnStopped += (s, e) => log.Add("gone stopped");
+                gone.Dispose();
+
+                Move(server.Space, "Hand", V(1, 2, 3));
+                try { Assert.True(Bounded(manager.Start)); }
+                finally { Stop(manager); }
+                Assert.False(manager.IsStarted);
+                Assert.False(manager.IsReady);
+                Assert.Equal(new[] { "stopped" }, log.Lines);
+            }
+        }
+
+        [Fact]
         public void ARelationControlReportsWhereAPencilPointsOnADisplay()
         {
             int port = Net.FreePort();

@@ -30,7 +30,7 @@ namespace ProximityToolkit.Debug
             {
                 timers.Add(name, now);
             }
-            if (verbose) { Console.WriteLine("<<START: \"" + name + "\" at " + now.ToString("h:mm:ssZ")); }
+            if (verbose) { Console.WriteLine("<<START: \"" + name + "\" at " + now.ToString("HH:mm:ss")); }
         }
 
         [Conditional("DEBUG")]
@@ -43,7 +43,7 @@ namespace ProximityToolkit.Debug
             TimeSpan diff = now.Subtract(timers[name]);
             // After Stop, Tick on this name does nothing until Start is called again.
             timers.Remove(name);
-            if (verbose) { Console.WriteLine(">>STOP: \"" + name + "\" at " + now.ToString("h:mm:ssZ") + " (" + diff.TotalMilliseconds + "ms)"); }
+            if (verbose) { Console.WriteLine(">>STOP: \"" + name + "\" at " + now.ToString("HH:mm:ss") + " (" + diff.TotalMilliseconds + "ms)"); }
         }
 
         [Description("Gets elapsed time and resets timer.")]
@@ -55,7 +55,7 @@ namespace ProximityToolkit.Debug
             TimeSpan diff = now.Subtract(timers[name]);
             // Each tick measures from the previous tick, not from Start.
             timers[name] = now;
-            if (verbose) { Console.WriteLine("==TICK: \"" + name + "\" at " + now.ToString("h:mm:ssZ") + " (" + diff.TotalMilliseconds + "ms)"); }
+            if (verbose) { Console.WriteLine("==TICK: \"" + name + "\" at " + now.ToString("HH:mm:ss") + " (" + diff.TotalMilliseconds + "ms)"); }
         }
 
         [Description("Gets elapsed time and resets timer.")]
@@ -70,7 +70,7 @@ namespace ProximityToolkit.Debug
             // ms tick print with threshmsg appended.
             if (verbose || diff.TotalMilliseconds >= thresh)
             {
-                string tmp = "==TICK: \"" + name + "\" at " + now.ToString("h:mm:ssZ") + " (" + diff.TotalMilliseconds + "ms)";
+                string tmp = "==TICK: \"" + name + "\" at " + now.ToString("HH:mm:ss") + " (" + diff.TotalMilliseconds + "ms)";
                 if (diff.TotalMilliseconds >= thresh) { tmp += " - " + threshmsg; }
                 Console.WriteLine(tmp);
             }

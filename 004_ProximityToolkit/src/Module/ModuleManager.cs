@@ -261,6 +261,10 @@ namespace ProximityToolkit.Module
             /// A null entry tells worker_ProgressChanged that the background load has finished.
             /// </summary>
             public Entry CurrentEntry;
+            /// <summary>
+            /// Set on the report made after the entry's load, the one that tells how it went.
+            /// </summary>
+            public bool Loaded;
 
             public WorkerProgress(Entry entry)
             {
@@ -672,11 +676,11 @@ namespace ProximityToolkit.Module
             }
             else
             {
-                // With nothing to load, FinishLoad is skipped, so the known list is not saved and
-                // no module is initialized.
+                // With nothing to load, FinishLoad still saves the known list, so modules left
+                // unloaded are not reported as new again.
                 if (LoadProgressUpdated != null)
                     LoadProgressUpdated(100,"No modules to load...");
-                if (LoadCompleted != null) LoadCompleted();
+                FinishLoad();
             }
         }
 
@@ -805,8 +809,9 @@ namespace ProximityToolkit.Module
             }
             if (LoadProgressUpdated != null)
                 LoadProgressUpdated(e.ProgressPercentage, "Loading " + p.CurrentEntry.FileInfo.Name + "...");
-            // Progress is reported twice for each entry, before and after its load, so Contains
-            // keeps the entry from being added twice.
+            // Progress is reported twice for each entry, before and after its load; only the
+            // second tells how the load went, so LoadFailed is raised once.
+            if (!p.Loaded) return;
             if (p.CurrentEntry.IsLoaded && !loadedmodules.Contains(p.CurrentEntry)) loadedmodules.Add(p.CurrentEntry);
             if (p.CurrentEntry.LoadFailed && LoadFailed != null) LoadFailed(p.CurrentEntry);
         }
@@ -822,7 +827,7 @@ namespace ProximityToolkit.Module
                 Thread.Sleep(1000);
                 // Reported after Load so the handler can see IsLoaded and LoadFailed. Entry is
                 // read across threads, and only assembly and module are volatile.
-                worker.ReportProgress((i + 1) * 100 / entries.Count, new WorkerProgress(entries[i]));
+                worker.ReportProgress((i + 1) * 100 / entries.Count, new WorkerProgress(entries[i]) { Loaded = true });
             }
             worker.ReportProgress(100, new WorkerProgress(null));
         }

@@ -61,12 +61,14 @@ namespace ProximityToolkit.Module
 		}
 
 		/// <summary>
-		/// Clears Fixed but leaves DependencyChanged subscribers and the handlers this problem
-		/// placed on its dependencies attached.
+		/// Clears Fixed and takes this problem's handlers off its dependencies, but leaves
+		/// DependencyChanged subscribers attached.
 		/// </summary>
 		public void Dispose( ) 
 		{
 			parent = null;
+			foreach( ModuleRequest dependency in dependencies )
+				dependency.Fixed -= new ProblemFixedHandler( dependency_Completed );
 			dependencies.Clear( );
 			Fixed = null;
 		}
