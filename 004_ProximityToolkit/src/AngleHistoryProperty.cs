@@ -96,8 +96,8 @@ namespace ProximityToolkit
                 divisor += smoothingfilter[i];
                 result += (historyprop.history[historyprop.Count - 1 - i] * smoothingfilter[i]);
             }
-            // With an empty history the divisor is 0 and the division has no sample to average.
-            smoothvalue = result / divisor;
+            // With an empty history there is no sample to average, so the default angle is kept.
+            smoothvalue = historyprop.Count == 0 ? new Angle() : result / divisor;
         }
 
         public void SetSmoothFilter(double[] filtervector)

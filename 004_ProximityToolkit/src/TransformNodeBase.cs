@@ -68,12 +68,12 @@ namespace ProximityToolkit
         }
 
         /// <summary>
-        /// Transposes both global transforms before multiplying, so the result is in row-vector
-        /// form.
+        /// The matrix GetCoordinate applies from one frame to the other: through root space by the
+        /// first node's global transform, then by the inverse of the second's, for column vectors.
         /// </summary>
         public static Matrix GetTransformation(ITransformNode fromsystem, ITransformNode tosystem)
         {
-            return fromsystem.GlobalTransform.Transposed * tosystem.GlobalTransform.Transposed;
+            return tosystem.GlobalTransform.Inverse * fromsystem.GlobalTransform;
         }
 
         /*

@@ -79,6 +79,7 @@ namespace ProximityToolkit.Tests
             var through = new Line(null, V(-10, 10, 0), V(1, 0, 0)).CollidesWith(Ball(0, 10, 0, 2));
             Assert.True(through.Collides);
             Assert.Equal(2, System.Math.Abs(through.IntersectPoint.X), 9);
+            Assert.True(new Line(null, V(-10, 11, 0), V(1, 0, 0)).CollidesWith(Ball(0, 10, 0, 2)).Collides);
             Assert.False(new Line(null, V(-10, 13, 0), V(1, 0, 0)).CollidesWith(Ball(0, 10, 0, 2)).Collides);
             Assert.False(new Ray(null, V(-10, 10, 0), V(-1, 0, 0)).CollidesWith(Ball(0, 10, 0, 2)).Collides);
             var inside = new LineSegment(null, V(-1, 10, 0), V(1, 10, 0)).CollidesWith(Ball(0, 10, 0, 2));
@@ -112,6 +113,9 @@ namespace ProximityToolkit.Tests
             GeometryTests.Near(V(11.5, 0, 0), touching.NearestPoint);
             Assert.True(Ball(10, 0, 0, 5).CollidesWith(Ball(11, 0, 0, 2)).Contains);
             Assert.False(Ball(10, 0, 0, 5).CollidesWith(Ball(13, 0, 0, 3)).Contains);
+            GeometryTests.Near(V(1, 5, 0), ((Sphere)Ball(1, 0, 0, 2).Clone(Matrix.Translation(V(0, 5, 0)))).Centroid);
+            Assert.Equal(68.2962, new Sphere(null, V(0, 0, 0), V(1, 3, 3)).SurfaceArea, 4);
+            Assert.Equal(30.8937, new Sphere(null, V(0, 0, 0), V(3, 1, 1)).SurfaceArea, 4);
             Assert.True(Ball(3, 1, 1, 1.5).CollidesWith(Crate(0)).Collides);
             Assert.False(Ball(9, 1, 1, 1.5).CollidesWith(Crate(0)).Collides);
             Assert.True(Crate(0).CollidesWith(Crate(1)).Collides);

@@ -84,6 +84,7 @@ namespace ProximityToolkit.Tests
             // The child's origin, (1,2,0) in the room, seen from a node at (0,5,0) turned a quarter about Z.
             var other = new Node(Matrix.Translation(new Vector3(0, 5, 0)) * Matrix.RotateZ(new Angle(90, AngleUnit.Degrees)));
             Near(new Vector3(-3, -1, 0), child.GetCoordinate(new Vector3(), other));
+            Near(new Vector3(-3, -1, 0), TransformNodeBase.GetTransformation(child, other).Apply(new Vector3()));
         }
 
         private class Node : TransformNodeBase
@@ -106,6 +107,9 @@ namespace ProximityToolkit.Tests
             h.Apply(Matrix.Translation(new Vector3(0, 1, 0)));
             Near(new Vector3(12, 1, 0), h[2]);
             Assert.Throws<ArgumentException>(() => h.SetSmoothFilter(new double[] { 1, -1 }));
+            var angles = new AngleHistoryProperty();
+            angles.Smooth = true;
+            Assert.Equal(0, angles.Value.Radians);
         }
     }
 }

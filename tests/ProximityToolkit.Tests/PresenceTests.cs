@@ -175,10 +175,27 @@ namespace ProximityToolkit.Tests
             pb.LocalTransform = Matrix.Translation(V(4, 3, 0));
             a.Aim = V(4, 3, 0);
             Cycle(space, a);
-            Assert.Equal(3, new PointingRelationEventArgs(pa, pb)["front"].Distance, 9);
+            PointerArgs aimed = new PointingRelationEventArgs(pa, pb)["front"];
+            Assert.Equal(3, aimed.Distance, 9);
+            Assert.True(aimed.PointsAt);
             a.Aim = V(-4, -3, 0);
             Cycle(space, a);
             Assert.False(new PointingRelationEventArgs(pa, pb)["front"].PointsToward);
+        }
+
+        private class Mover : IMovable
+        {
+            public Vector3 Location { get; set; }
+            public Vector3 Velocity { get; set; }
+            public Vector3 Acceleration { get; set; }
+        }
+
+        [Fact]
+        public void MotionAtRightAnglesIsPerpendicularAndHeadOnIsNot()
+        {
+            Mover east = new Mover { Velocity = V(2, 0, 0) };
+            Assert.True(new MotionEventArgs(east, new Mover { Location = V(5, 0, 0), Velocity = V(0, 2, 0) }).Purpendicular);
+            Assert.False(new MotionEventArgs(east, new Mover { Location = V(5, 0, 0), Velocity = V(-2, 0, 0) }).Purpendicular);
         }
 
         [Fact]

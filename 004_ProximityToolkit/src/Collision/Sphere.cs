@@ -190,10 +190,12 @@ namespace ProximityToolkit.Collision {
                 if (IsSphere) return System.Math.PI * 4.0 * radius.X * radius.X;
 
                 var e = 0.0;
-                // The angle is taken from the Z to X ratio. The scalene case never uses it,
-                // because the approximation below ignores it.
-                if (IsOblate || IsScalene) e = System.Math.Acos(radius.Z / radius.X);
-                if (IsProlate) e = System.Math.Acos(radius.X / radius.Z);
+                // The angle is taken from the ratio of the smallest to the largest radius, whichever
+                // axes they lie on. The scalene case never uses it, because the approximation below
+                // ignores it.
+                var ratio = System.Math.Min(System.Math.Min(radius.X, radius.Y), radius.Z) / System.Math.Max(System.Math.Max(radius.X, radius.Y), radius.Z);
+                if (IsOblate || IsScalene) e = System.Math.Acos(ratio);
+                if (IsProlate) e = System.Math.Acos(ratio);
 
                 if (IsOblate) {
                     // For an oblate shape, a is the largest radius and b is the smallest.
@@ -306,9 +308,9 @@ namespace ProximityToolkit.Collision {
         /// <returns>Cloned and transformed collision object.</returns>
         [System.ComponentModel.Description("Clones the collision object.")]
         public override ICollidible Clone(Matrix trans) {
-            // Only the translation of the given matrix is used, as the new centre. Its rotation
-            // and scale do not affect the clone, which keeps this sphere's radii.
-            return new Sphere(this.TransformParent, Matrix.GetTranslation(trans), this.Radius);
+            // Only the centre is transformed by the given matrix. Its rotation and scale do not
+            // affect the clone, which keeps this sphere's radii.
+            return new Sphere(this.TransformParent, trans.Apply(Centroid), this.Radius);
         }
         #endregion
     }

@@ -574,10 +574,10 @@ namespace ProximityToolkit.Presence
             atanb = angleab >= Angle.Angle90Degrees - ParallelThreshold && angleab <= Angle.Angle90Degrees + ParallelThreshold;
             btana = angleba >= Angle.Angle90Degrees - ParallelThreshold && angleba <= Angle.Angle90Degrees + ParallelThreshold;
 
-            // Here parallel covers only same-direction motion, and Purpendicular is true for
-            // near-opposite motion (120 to 180 degrees by default).
+            // Here parallel covers only same-direction motion, and Purpendicular is true within
+            // ParallelThreshold of a right angle (30 to 150 degrees by default).
             parallel = angle <= ParallelThreshold;
-            purpen = angle >= Angle.Angle180Degrees - ParallelThreshold;
+            purpen = angle >= Angle.Angle90Degrees - ParallelThreshold && angle <= Angle.Angle90Degrees + ParallelThreshold;
 
             // Component of velocity along the line to the other presence: positive when closing.
             // Example: a speed of 2 at 60 degrees off that line gives 1.
