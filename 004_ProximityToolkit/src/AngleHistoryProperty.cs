@@ -115,6 +115,7 @@ namespace ProximityToolkit
 
 
             smoothingfilter = filtervector;
+            if (smooth) CalculateSmoothValue();
         }
         #endregion
 

@@ -29,6 +29,7 @@ namespace ProximityToolkit
       // one below.
       this.p1 = p1;
       this.p2 = p2;
+      this.pointing = p1;
 
       // Detect where pointer A is pointing at entity B
       object[] diarr1 = p1.GetRelationInterfaces("IDirectable");
@@ -41,6 +42,7 @@ namespace ProximityToolkit
       {
         diarr1 = p2.GetRelationInterfaces("IDirectable");
         co = (ICollidible)p1.GetRelationInterface("ICollidible");
+        this.pointing = p2;
       }
 
       // If neither direction gives both a pointer and a collidible, the relation has no entries
@@ -139,9 +141,8 @@ namespace ProximityToolkit
     [Description("Renders a visualization of the pointing attributes.")]
     public void Render(IRenderMediator r)
     {
-      // Only the first presence's visibility is checked, even though the pointers may belong to
-      // the second.
-      if (!this.p1.IsVisible) return;
+      // The visibility of the presence the pointers belong to decides.
+      if (!this.pointing.IsVisible) return;
       // Each pointer gets a cyan point at its origin, then a solid line to the hit point if it
       // points at the target, otherwise a dotted line to the nearest point.
       foreach (PointerArgs pi in lEntries)
@@ -211,6 +212,9 @@ namespace ProximityToolkit
 
     /// <summary>The second presence.</summary>
     private IRelatable p2;
+
+    /// <summary>The presence whose pointers are used.</summary>
+    private IRelatable pointing;
     
     #endregion
   }

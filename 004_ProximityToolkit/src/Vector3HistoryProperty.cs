@@ -112,8 +112,8 @@ namespace ProximityToolkit
                 divisor += smoothingfilter[i];
                 result += (historyprop.history[historyprop.Count - 1 - i] * smoothingfilter[i]);
             }
-            // With an empty history the divisor is 0 and the division has no sample to average.
-            smoothvalue = result / divisor;
+            // With an empty history there is no sample to average, so the zero vector is kept.
+            smoothvalue = historyprop.Count == 0 ? new Vector3() : result / divisor;
         }
 
         public void SetSmoothFilter(double[] filtervector)
@@ -128,22 +128,28 @@ namespace ProximityToolkit
                 throw new ArgumentException("Invalid smoothing filter!  The sum of weight values cannot add to 0.");
 
 
-            smoothingfilter = filtervector;
-            // Raises the history depth to the filter length so every weight can eventually get a
-            // sample; a shorter filter never lowers the depth.
-            if (filtervector.Length > historyprop.Depth) historyprop.Depth = filtervector.Length;
+            lock (historyprop)
+            {
+                smoothingfilter = filtervector;
+                // Raises the history depth to the filter length so every weight can eventually get a
+                // sample; a shorter filter never lowers the depth.
+                if (filtervector.Length > historyprop.Depth) historyprop.Depth = filtervector.Length;
+                if (smooth) CalculateSmoothValue();
+            }
         }
         #endregion
 
         public Vector3 Derivative()
         {
-            // Reads the history without taking the lock, unlike the other members.
-            switch (historyprop.Count)
+            lock (historyprop)
             {
-                case 0: return new Vector3();
-                case 1: return historyprop[historyprop.Count - 1];
-                default: return historyprop[historyprop.Count - 1] - historyprop[historyprop.Count - 2];
+                switch (historyprop.Count)
+                {
+                    case 0: return new Vector3();
+                    case 1: return historyprop[historyprop.Count - 1];
+                    default: return historyprop[historyprop.Count - 1] - historyprop[historyprop.Count - 2];
 
+                }
             }
         }
 

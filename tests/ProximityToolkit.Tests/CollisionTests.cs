@@ -32,9 +32,12 @@ namespace ProximityToolkit.Tests
             Assert.False(new Point(null, V(2.5, 1, 0)).CollidesWith(Tile(0)).Collides);
             var beside = new Point(null, V(3, 1, 0)).CollidesWith(Tile(0));
             GeometryTests.Near(V(2, 1, 0), beside.NearestPoint);
+            GeometryTests.Near(V(2, 1, 0), new Point(null, V(3, 1, 1)).CollidesWith(Tile(0)).NearestPoint);
             Assert.True(new Point(null, V(9, 9, 0)).CollidesWith(new Plane(null, V(0, 0, 0), V(1, 0, 0), V(0, 1, 0))).Collides);
             Assert.True(new Point(null, V(10, 1, 0)).CollidesWith(Ball(10, 0, 0, 2)).Collides);
-            Assert.False(new Point(null, V(10, 3, 0)).CollidesWith(Ball(10, 0, 0, 2)).Collides);
+            var off = new Point(null, V(10, 3, 0)).CollidesWith(Ball(10, 0, 0, 2));
+            Assert.False(off.Collides);
+            Assert.Equal(1, off.Distance, 9);
             Assert.True(Ball(10, 0, 0, 2).Contains(V(11, 1, 0)));
             Assert.True(new Point(null, V(5, 1.5, 1)).CollidesWith(Crate(4)).Collides);
             var outside = new Point(null, V(4.5, 3, 1)).CollidesWith(Crate(4));

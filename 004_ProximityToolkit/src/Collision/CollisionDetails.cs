@@ -279,8 +279,8 @@ namespace ProximityToolkit.Collision
             }
             else
             {
-                //calc distance to outer edges of square:
-                Vector3 proj = p;
+                //calc distance to outer edges of square, in its surface:
+                Vector3 proj = p.FlattenedXY;
                 //find nearest x:
                 if (p.X < 0)
                 {
@@ -358,9 +358,9 @@ namespace ProximityToolkit.Collision
             {
                 collides = false;
                 // The nearest point is the radial projection onto the unit sphere, mapped back to
-                // world space. Distance is not assigned on this path, so it stays at its prior
-                // value.
+                // world space, and Distance is the gap to it.
                 nearestpoint = sphere.Basis.Apply(p.Normalized);
+                distance = point.Location.Distance(nearestpoint);
             }
             contains = collides;
         }

@@ -99,16 +99,16 @@ namespace ProximityToolkit.Collision
         [System.ComponentModel.Description("Sets the plane geometry.")]
         public virtual void Set(Matrix newbasis)
         {
+            // A zero normal would make every dot-product test against this plane meaningless, so a
+            // degenerate basis is refused here, before the fields are assigned.
+            if (newbasis.ZAxis.Normalized.Magnitude == 0) { throw new Exception("Invalid surface normal."); }
             basis = newbasis;
             // The origin of plane space is the translation of the basis, so ToPlane(point) is
             // (0,0,0).
             point = Matrix.GetTranslation(newbasis);
             // The Z axis is normalised, so Normal is unit length even when the basis is scaled.
-            // Only a zero Z axis is rejected below.
+            // Only a zero Z axis is rejected above.
             normal = basis.ZAxis.Normalized;
-            // A zero normal would make every dot-product test against this plane meaningless, so a
-            // degenerate basis is refused here, after the fields have already been assigned.
-            if (normal.Magnitude == 0) { throw new Exception("Invalid surface normal."); }
         }
 
         /// <summary>

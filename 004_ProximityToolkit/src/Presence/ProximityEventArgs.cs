@@ -662,9 +662,8 @@ namespace ProximityToolkit.Presence
         [Description("Return the absolute angle between Presence A and B.")]
         public Angle Angle
         {
-            // Unlike the one-sided angles, this returns a default Angle instead of Undefined when
-            // either presence is still.
-            get { return amoving && bmoving ? angle : new Angle(); }
+            // As with the one-sided angles, a still presence yields Angle.Undefined.
+            get { return amoving && bmoving ? angle : Angle.Undefined; }
         }
 
         [Description("True if Presence A and B are moving parallel to one another.")]

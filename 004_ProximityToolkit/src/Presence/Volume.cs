@@ -295,9 +295,9 @@ namespace ProximityToolkit.Presence
 
             lock (DataLock)
             {
-                // Clears the model before loading, so an exception partway through, such as a line
-                // with fewer than three numbers, leaves it partly filled.
-                wireframe.Clear();
+                // The file is read into a new model first, so an exception partway through, such as
+                // a line with fewer than three numbers, leaves the current model as it was.
+                Wireframe loaded = new Wireframe();
 
                 // Every "vertices" element anywhere below the node is read and appended in
                 // document order. Polygon indices refer to this combined list.
@@ -315,7 +315,7 @@ namespace ProximityToolkit.Presence
                         vertex.Y = double.Parse(coords[1]);
                         vertex.Z = double.Parse(coords[2]);
 
-                        wireframe.AddVertex(vertex);
+                        loaded.AddVertex(vertex);
                     }
                 }
 
@@ -336,7 +336,7 @@ namespace ProximityToolkit.Presence
                         // Any index outside 0..VertexCount-1 causes the polygon to be skipped with
                         // a console message, and loading continues.
                         foreach (int val in poly.Corners)
-                            if (val < 0 || val >= wireframe.VertexCount)
+                            if (val < 0 || val >= loaded.VertexCount)
                             {
                                 System.Console.WriteLine("Invalid vertex entry for polygon.");
                                 poly = null;
@@ -344,9 +344,13 @@ namespace ProximityToolkit.Presence
                             }
 
                         if (poly != null)
-                            wireframe.AddPolygon(poly);
+                            loaded.AddPolygon(poly);
                     }
                 }
+
+                wireframe.Clear();
+                foreach (Vector3 v in loaded.Vertices) wireframe.AddVertex(v);
+                foreach (Wireframe.Polygon polygon in loaded.Polygons) wireframe.AddPolygon(polygon);
             }
         }
 
