@@ -194,8 +194,7 @@ namespace ProximityToolkit.Collision {
                 // axes they lie on. The scalene case never uses it, because the approximation below
                 // ignores it.
                 var ratio = System.Math.Min(System.Math.Min(radius.X, radius.Y), radius.Z) / System.Math.Max(System.Math.Max(radius.X, radius.Y), radius.Z);
-                if (IsOblate || IsScalene) e = System.Math.Acos(ratio);
-                if (IsProlate) e = System.Math.Acos(ratio);
+                if (IsOblate || IsProlate || IsScalene) e = System.Math.Acos(ratio);
 
                 if (IsOblate) {
                     // For an oblate shape, a is the largest radius and b is the smallest.
