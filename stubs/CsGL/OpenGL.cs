@@ -1,5 +1,5 @@
 // Stand-in for CsGL's OpenGL, GL, GLU and GLUT entry points, written from the calls that
-// 001_ProximityToolkitVisualization makes. Every call returns at once and draws nothing; the
+// ProximityToolkitVisualization makes. Every call returns at once and draws nothing; the
 // constants carry the standard OpenGL values.
 namespace CsGL.OpenGL
 {

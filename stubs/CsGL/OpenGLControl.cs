@@ -1,5 +1,5 @@
 // Stand-in for CsGL's control and context types, written from the calls that
-// 001_ProximityToolkitVisualization makes. It creates no OpenGL context and draws nothing: the
+// ProximityToolkitVisualization makes. It creates no OpenGL context and draws nothing: the
 // control shows its background, and a derived glDraw runs each time it paints.
 using System;
 using System.Windows.Forms;
