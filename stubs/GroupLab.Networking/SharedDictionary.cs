@@ -1,5 +1,5 @@
 // Stand-in for the outside GroupLab.Networking library, written from the project's calls
-// (DictionaryManager, PresenceDataInput/Output, ProximityClientConnection, PresenceManager, 003 frmMain).
+// (DictionaryManager, PresenceDataInput/Output, ProximityClientConnection, PresenceManager, the server's frmMain).
 // One dictionary hosts (IsHost, set by the server's connection before Open) and listens on the ip:port
 // of its Url; the others connect to it. Each keeps a local copy of every key.
 using System;

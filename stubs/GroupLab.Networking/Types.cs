@@ -1,5 +1,5 @@
 // Stand-in for the outside GroupLab.Networking library, written from the project's calls
-// (004 Networking/*, PresenceManager, 003 frmMain). Only the members the tree uses exist.
+// (ProximityToolkit's Networking/*, PresenceManager, the server's frmMain). Only the members the tree uses exist.
 using System;
 
 namespace GroupLab.Networking

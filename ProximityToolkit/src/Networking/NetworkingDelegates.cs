@@ -4,7 +4,7 @@ using ProximityToolkit.Presence;
 namespace ProximityToolkit.Networking
 {
     // Delegates the networking classes and their callers use (shapes fixed by DictionaryManager,
-    // PresenceDataInput/Output, ProximityClientConnection and 003 frmMain).
+    // PresenceDataInput/Output, ProximityClientConnection and the server's frmMain).
 
     /// <summary>A link is up: a client reached ip:port, or a host listens on it.</summary>
     public delegate void DictionaryConnectedHandler(object sender, string ip, int port);
