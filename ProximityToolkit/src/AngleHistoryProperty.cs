@@ -105,8 +105,7 @@ namespace ProximityToolkit
             double test = 0;
             foreach (double value in filtervector)
             {
-                double ping = (double)value;
-                test += ping;
+                test += value;
             }
             // Only a zero sum is rejected; negative weights are accepted. The array is kept by
             // reference, so later edits by the caller change the filter.

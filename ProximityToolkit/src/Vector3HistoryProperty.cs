@@ -121,8 +121,7 @@ namespace ProximityToolkit
             double test = 0;
             foreach (double value in filtervector)
             {
-                double ping = (double)value;
-                test += ping;
+                test += value;
             }
             if (test == 0)
                 throw new ArgumentException("Invalid smoothing filter!  The sum of weight values cannot add to 0.");

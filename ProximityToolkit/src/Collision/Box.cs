@@ -234,17 +234,15 @@ namespace ProximityToolkit.Collision {
         public override object Clone() {
             // The copy is rebuilt from corner 0 and the three edge vectors, so its corners, faces
             // and centroid are recomputed rather than shared.
-            Box clone = new Box(TransformParent, corners[0], XAxis, YAxis, ZAxis);
-            return clone;
+            return new Box(TransformParent, corners[0], XAxis, YAxis, ZAxis);
         }
 
         [Description("Creates a copy of this object, applying the given transformation.")]
         public override ICollidible Clone(Matrix trans) {
             // Corner 0 is transformed as a point with Apply, while the edge vectors go through the
             // flagged Apply overload before the box is rebuilt.
-            Box clone = new Box(TransformParent, trans.Apply(corners[0]), trans.Apply(XAxis, true, false),
-                                trans.Apply(YAxis, true, false), trans.Apply(ZAxis, true, false));
-            return clone;
+            return new Box(TransformParent, trans.Apply(corners[0]), trans.Apply(XAxis, true, false),
+                           trans.Apply(YAxis, true, false), trans.Apply(ZAxis, true, false));
         }
 
     }

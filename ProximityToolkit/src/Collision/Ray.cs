@@ -42,8 +42,7 @@ namespace ProximityToolkit.Collision
             // (0,0,0) and direction (2,0,0), point (-3,1,0) gives t = -1.5 → 0 → (0,0,0). Point
             // (4,1,0) gives t = 2 → (4,0,0).
             d1 = Math.Max(0, d1);
-            Vector3 v2 = d1 * direction;
-            return location + v2;
+            return location + d1 * direction;
         }
         #endregion
 
