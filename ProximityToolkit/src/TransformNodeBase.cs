@@ -64,7 +64,7 @@ namespace ProximityToolkit
          */
         public Vector3 GetCoordinate(Vector3 coord, ITransformNode target)
         {
-            return GetCoordinate(coord, (ITransformNode)this, target);
+            return GetCoordinate(coord, this, target);
         }
 
         /// <summary>
