@@ -102,14 +102,14 @@ namespace ProximityToolkit
 
         public void SetSmoothFilter(double[] filtervector)
         {
-            double test = 0;
+            double sum = 0;
             foreach (double value in filtervector)
             {
-                test += value;
+                sum += value;
             }
             // Only a zero sum is rejected; negative weights are accepted. The array is kept by
             // reference, so later edits by the caller change the filter.
-            if (test == 0)
+            if (sum == 0)
                 throw new ArgumentException("Invalid smoothing filter!  The sum of weight values cannot add to 0.");
 
 

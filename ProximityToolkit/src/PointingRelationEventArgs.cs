@@ -32,24 +32,24 @@ namespace ProximityToolkit
       this.pointing = p1;
 
       // Detect where pointer A is pointing at entity B
-      object[] diarr1 = p1.GetRelationInterfaces("IDirectable");
+      object[] pointers = p1.GetRelationInterfaces("IDirectable");
       // The first attempt takes pointers from p1 and the target from p2.
       ICollidible co = (ICollidible)p2.GetRelationInterface("ICollidible");
 
       // If that pairing is incomplete the roles swap, so pointers may come from PresenceB while
       // PresenceA is the target.
-      if (diarr1.Length == 0 || co == null)
+      if (pointers.Length == 0 || co == null)
       {
-        diarr1 = p2.GetRelationInterfaces("IDirectable");
+        pointers = p2.GetRelationInterfaces("IDirectable");
         co = (ICollidible)p1.GetRelationInterface("ICollidible");
         this.pointing = p2;
       }
 
       // If neither direction gives both a pointer and a collidible, the relation has no entries
       // and Count is 0.
-      if (diarr1.Length > 0 && co != null)
+      if (pointers.Length > 0 && co != null)
       {
-        foreach (IDirectable di in diarr1)
+        foreach (IDirectable di in pointers)
         {
           PointerArgs pa = new PointerArgs(di, co);
           // Names are lowercased as keys, so two pointers whose names differ only in case make

@@ -118,12 +118,12 @@ namespace ProximityToolkit
 
         public void SetSmoothFilter(double[] filtervector)
         {
-            double test = 0;
+            double sum = 0;
             foreach (double value in filtervector)
             {
-                test += value;
+                sum += value;
             }
-            if (test == 0)
+            if (sum == 0)
                 throw new ArgumentException("Invalid smoothing filter!  The sum of weight values cannot add to 0.");
 
 

@@ -897,10 +897,10 @@ namespace ProximityToolkit.Collision
         [System.ComponentModel.Description("Calculates the collision between two Plane volumes.")]
         public void DetectCollision(Plane plane1, Plane plane2)
         {
-            double plane3 = (plane1.Normal.CrossProduct(plane2.Normal)).Magnitude;
+            double crossmag = (plane1.Normal.CrossProduct(plane2.Normal)).Magnitude;
             // Two planes meet unless their normals are parallel. Distance and points are not
             // assigned.
-            collides = (plane3 != 0);
+            collides = (crossmag != 0);
         }
 
         /// <summary>

@@ -37,12 +37,12 @@ namespace ProximityToolkit.Collision
         {
             Vector3 v = point - location;
             // Projection parameter t = v·d / |d|², in multiples of direction.
-            double d1 = v.DotProduct(Direction) / Math.Pow(Direction.Magnitude, 2);
+            double t = v.DotProduct(Direction) / Math.Pow(Direction.Magnitude, 2);
             // Clamping at 0 maps points behind the origin to the origin. Example: with origin
             // (0,0,0) and direction (2,0,0), point (-3,1,0) gives t = -1.5 → 0 → (0,0,0). Point
             // (4,1,0) gives t = 2 → (4,0,0).
-            d1 = Math.Max(0, d1);
-            return location + d1 * direction;
+            t = Math.Max(0, t);
+            return location + t * direction;
         }
         #endregion
 

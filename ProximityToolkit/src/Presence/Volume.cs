@@ -323,15 +323,15 @@ namespace ProximityToolkit.Presence
                 // full vertex count.
                 foreach (System.Xml.XmlNode xn in xe.GetElementsByTagName("polygons"))
                 {
-                    string[] cp = xn.InnerText.Trim().Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
-                    foreach (string sp in cp)
+                    string[] polygons = xn.InnerText.Trim().Split(new char[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                    foreach (string sp in polygons)
                     {
-                        string[] ccords = sp.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                        string[] indices = sp.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 
                         Wireframe.Polygon poly = new Wireframe.Polygon();
-                        poly.Corners[0] = int.Parse(ccords[0]);
-                        poly.Corners[1] = int.Parse(ccords[1]);
-                        poly.Corners[2] = int.Parse(ccords[2]);
+                        poly.Corners[0] = int.Parse(indices[0]);
+                        poly.Corners[1] = int.Parse(indices[1]);
+                        poly.Corners[2] = int.Parse(indices[2]);
 
                         // Any index outside 0..VertexCount-1 causes the polygon to be skipped with
                         // a console message, and loading continues.
