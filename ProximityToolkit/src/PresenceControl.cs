@@ -462,7 +462,7 @@ namespace ProximityToolkit
 				if (InvokeRequired)
 					Invoke(d, args);	// invoke it with the passed arguments
 				else
-					d.DynamicInvoke(args);	// Mended: Method.Invoke ran only the last handler of several
+					d.DynamicInvoke(args);	// runs every handler of a multicast delegate
 			}
 		}
 		#endregion

@@ -222,7 +222,7 @@ namespace ProximityToolkit
                 if (this.InvokeRequired)
                     this.Invoke(d, args);
                 else
-                    d.DynamicInvoke(args);   // Mended: Method.Invoke ran only the last handler of several
+                    d.DynamicInvoke(args);   // runs every handler of a multicast delegate
             }
         }
 
@@ -256,8 +256,7 @@ namespace ProximityToolkit
 
             // Started is raised even when the dialog was cancelled. Subscribers have to check
             // IsStarted.
-            // Mended: OnStarted was raised here once more, after the Started handler added in
-            // Initialize had raised it, so this instance's subscribers received it twice.
+            // OnStarted follows from the Started handler added in Initialize.
             InvokeDelegate(Started, this, new EventArgs());
             
             return isstarted;

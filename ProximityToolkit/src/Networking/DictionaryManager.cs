@@ -210,8 +210,7 @@ namespace ProximityToolkit.Networking {
 			hasthroughput = false;
 			connected = false;
 			connecting = false;
-			// Mended: a stop during a retry left this set, so IsRetrying and IsConnecting stayed
-			// true after the link was closed.
+			// Cleared too, so a stop during a retry leaves IsRetrying and IsConnecting false.
 			reconnecting = false;
 			switch (sd.Status) {
 				//if its already closed, we're disconnected
@@ -316,8 +315,8 @@ namespace ProximityToolkit.Networking {
 		#region Dictionary Event Handlers
 		private void sd_Connected(object sender, EventArgs e) {
 			Console.WriteLine(this.GetType().Name + " :: Connected");
-			// Mended: Stop() while opening only sets disconnecting and promises to close the link
-			// once it is established, but nothing did, so the link stayed open after the stop.
+			// Stop() while opening only sets disconnecting, so the link is closed here once it is
+			// established.
 			if (disconnecting) {
 				sd.Close(false);
 				return;
@@ -329,10 +328,7 @@ namespace ProximityToolkit.Networking {
 				connecting = false;
 				if (Connected != null) { Connected(this, connip.ToString(), connport); }
 			} else if (reconnecting) {
-				// Mended: this set reconnected, which nothing cleared, so IsConnected stayed true
-				// after Stop (and the endpoint setters threw), and a second loss after a
-				// reconnect matched no branch of sd_Disconnected (no retry, no event). A
-				// re-established link is connected again, like the first one.
+				// A re-established link is connected again, like the first one.
 				connected = true;
 				reconnecting = false;
 				if (Reconnected != null) { Reconnected(this, new EventArgs()); }

@@ -128,9 +128,8 @@ namespace ProximityToolkit.Networking
 			//Handle all subs that already exist
 			foreach( SharedDictionary.Entry entry in dictman.Dictionary.GetEntries( pattern ) ) 
 			{
-				// Mended (here and in sub_Notified): any matching entry holding a Map replaced this
-				// node's map, and with the pattern "root/?" those are the children's Maps, so the
-				// indexer read a child's attributes. Only the node's own key sets its map.
+				// Only the node's own key sets its map (here and in sub_Notified); with the pattern
+				// "root/?" the other matching Maps are the children's.
 				if( entry.Path == root && entry.Value is Map )
 					map = ( Map )entry.Value;
 				SubscriptionEventArgs e = new SubscriptionEventArgs( entry, entry.Value, SubscriptionNotification.OnCreate, null, dictman.Dictionary.Connection.Id );
@@ -148,8 +147,7 @@ namespace ProximityToolkit.Networking
 		/// </summary>
 		public bool ContainsKey( string key ) 
 		{
-			// Mended: the indexer looks keys up lower-cased but this did not, so ContainsKey("Name")
-			// was false while this["Name"] found the value.
+			// Lower-cased as in the indexer.
 			return map.ContainsKey( key.ToLower( ) );
 		}
 

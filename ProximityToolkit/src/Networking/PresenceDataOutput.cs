@@ -38,8 +38,7 @@ namespace ProximityToolkit.Networking
         public void Dispose()
         {
             // Remove all associations from the dictionary.
-            // Mended: this removed Path + "/" + attribute keys, which are never written (the
-            // attributes live in the one Map at Path), so the node's own key stayed behind.
+            // The attributes live in the one Map at Path, so that key goes after the subtree.
             DictionaryManager dm = DictionaryManager;
             if (dm != null)
             {
@@ -141,8 +140,8 @@ namespace ProximityToolkit.Networking
                 if (sub.Parent == this) sub.SetParent(null);
                 DictionaryManager dm = DictionaryManager;
                 // Removes the child's whole subtree with a wildcard pattern under its path.
-                // Mended: "/*" matches only the keys below subPath, so the child's own Map stayed
-                // in the dictionary; it is removed too, after its subtree.
+                // "/*" matches only the keys below subPath, so the child's own Map is removed
+                // too, after its subtree.
                 if (dm != null)
                 {
                     dm.RemoveKey(subPath + "/*");
@@ -170,7 +169,7 @@ namespace ProximityToolkit.Networking
         {
             DictionaryManager dmc = DictionaryManager;
             // Nothing is written and no flags are cleared while disconnected.
-            // Mended: with no manager here or on any ancestor this threw a NullReferenceException.
+            // Likewise with no manager here or on any ancestor.
             if (dmc == null || dmc.IsConnected == false) return;
 
             lock (DataLock)
@@ -188,10 +187,8 @@ namespace ProximityToolkit.Networking
                         map.Add(datc.Key, datc.Value);
                         datc.Flushed();
                     }
-                    // Mended (here and below, and for removals): the writes went straight to
-                    // Dictionary, so a recording session never saw live presence data, playback
-                    // was overwritten by it and OverflowMode did not throttle it. They go through
-                    // the manager now.
+                    // Writes (here and below, and removals) go through the manager, so recording,
+                    // playback and OverflowMode apply to them.
                     dmc.AddKey(Path, map);
                     System.Console.WriteLine("Add: " + Path);
                     added = true;
