@@ -78,12 +78,11 @@ namespace ProximityToolkit.Module
                 // Commas and pipes in the path are escaped first, because "," separates fields
                 // here and FromString splits the whole list on "|". Example: "C:\a,b.dll" is
                 // written as "C:\a%2Cb.dll".
-                string data = FileInfo.FullName.Replace(",", "%2C").Replace("|", "%7C") +
+                return FileInfo.FullName.Replace(",", "%2C").Replace("|", "%7C") +
                     "," + FileSize +
                     "," + LoadEnabled +
                     "," + NotifyModified +
                     "," + LastModified.Ticks;
-                return data;
             }
 
             [Description("The FileInfo object that refers to the DLL file of this module.")]

@@ -182,10 +182,9 @@ namespace ProximityToolkit.Networking
 
                     foreach (DataAttribute dat in atts.Values)
                     {
-                        DataAttribute datc = dat;
-                        if (datc.Modified == false) continue;
-                        map.Add(datc.Key, datc.Value);
-                        datc.Flushed();
+                        if (dat.Modified == false) continue;
+                        map.Add(dat.Key, dat.Value);
+                        dat.Flushed();
                     }
                     // Writes (here and below, and removals) go through the manager, so recording,
                     // playback and OverflowMode apply to them.
@@ -199,9 +198,8 @@ namespace ProximityToolkit.Networking
                     // modified ones, so the whole map is re-sent whenever any attribute changed.
                     foreach (DataAttribute dat in atts.Values)
                     {
-                        DataAttribute datc = dat;
-                        map[datc.Key] = datc.Value;
-                        datc.Flushed();
+                        map[dat.Key] = dat.Value;
+                        dat.Flushed();
                     }
                     dmc.UpdateKey(Path, map);
                 }
