@@ -162,7 +162,7 @@ namespace ProximityToolkit.Networking {
 				// An explicit Start on a live link acts as a reset, so the old link is stopped
 				// first.
 				if (connected) { this.Stop(true); } //start is called explicitly then this is a reset, stop it first
-				sd.Url = sd.Url = "tcp://" + connip.ToString() + ":" + connport.ToString();
+				sd.Url = "tcp://" + connip.ToString() + ":" + connport.ToString();
 			}
 			// Clearing these lets the next close notice be handled as a fresh event in
 			// sd_Disconnected.
