@@ -198,7 +198,7 @@ namespace ProximityToolkit.Module
                         // and any later ones are ignored.
                         for (ti = t; ti.BaseType != null; ti = ti.BaseType)
                         {
-                            if (ti.Equals(typeof(global::ProximityToolkit.Module.ProximityInputModule)))
+                            if (ti.Equals(typeof(ProximityInputModule)))
                             {
                                 // Needs a public parameterless constructor. If the constructor
                                 // throws, the catch below records the failure.
