@@ -167,10 +167,10 @@ namespace ProximityToolkit.Networking
 
         public void Flush()
         {
-            DictionaryManager dmc = DictionaryManager;
+            DictionaryManager dm = DictionaryManager;
             // Nothing is written and no flags are cleared while disconnected.
             // Likewise with no manager here or on any ancestor.
-            if (dmc == null || dmc.IsConnected == false) return;
+            if (dm == null || dm.IsConnected == false) return;
 
             lock (DataLock)
             {
@@ -188,7 +188,7 @@ namespace ProximityToolkit.Networking
                     }
                     // Writes (here and below, and removals) go through the manager, so recording,
                     // playback and OverflowMode apply to them.
-                    dmc.AddKey(Path, map);
+                    dm.AddKey(Path, map);
                     System.Console.WriteLine("Add: " + Path);
                     added = true;
                 }
@@ -201,7 +201,7 @@ namespace ProximityToolkit.Networking
                         map[dat.Key] = dat.Value;
                         dat.Flushed();
                     }
-                    dmc.UpdateKey(Path, map);
+                    dm.UpdateKey(Path, map);
                 }
 
                 // The one-millisecond pause after each node's write spaces out successive
