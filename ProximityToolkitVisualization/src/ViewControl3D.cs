@@ -170,8 +170,8 @@ namespace ProximityToolkit.Visualization
         /// </summary>
         private void tmrRefresh_Tick(object sender, EventArgs e)
         {
-            // Mended: Invalidate() left out the docked GL view, which paints the frame, so the
-            // timer never redrew it; true invalidates the children too.
+            // true invalidates the children too, so the docked GL view, which paints the frame,
+            // is redrawn.
             this.Invalidate(true);
             this.Update();
         }
@@ -246,8 +246,8 @@ namespace ProximityToolkit.Visualization
             {
                 // One pixel of movement is one degree. Incline is clamped to [-89, 89] and azimuth
                 // is unbounded. Example: starting at 60°, dragging 40 px down gives 89, not 100.
-                // Mended: the clamp was [-90, 90]; at ±90° the eye looks along the up vector, which
-                // leaves gluLookAt without a sideways direction and the view flips or vanishes.
+                // At ±90° the eye would look along the up vector, which leaves gluLookAt without a
+                // sideways direction and the view flips or vanishes.
                 this.renderer.ViewIncline = new Angle(Math.Min(89.0, Math.Max(-89.0,
                     this.oincline.GetValue(AngleUnit.Degrees) + (e.Location.Y - this.clickpt.Y))), AngleUnit.Degrees);
                 this.renderer.ViewAzimuth = new Angle(

@@ -72,8 +72,7 @@ namespace ProximityToolkit.Visualization
         /// </summary>
         private void CalculateEyePosition()
         {
-            // Mended: the eye orbited the origin while Render looks at the centre, so a moved
-            // centre was seen from an eye that did not circle it, at a distance other than zoom.
+            // The eye orbits the centre, not the origin, because Render looks at the centre.
             this.eyepos = this.centre + (Matrix.RotateY(this.azimuth) *
                 Matrix.RotateZ(this.incline) * new Vector3(this.zoomdist, 0, 0).ToMatrix()).ToVector3();
             return;
@@ -86,7 +85,7 @@ namespace ProximityToolkit.Visualization
             get { return this.centre; }
             set
             {
-                // Mended: the eye now moves with the centre (it was left where it was).
+                // The eye moves with the centre.
                 lock (this)
                 {
                     this.centre = value;
