@@ -49,10 +49,9 @@ namespace ProximityToolkit.Visualization
 
         public void LoadTexture(Bitmap texture)
         {
-            uint[] texarr2, texarr = new uint[1];
-            texarr2 = texarr;
-            GL.glGenTextures(1, texarr2);
-            OpenGL.glBindTexture(OpenGL.GL_TEXTURE_2D, (uint)texarr2[0]);
+            uint[] texarr = new uint[1];
+            GL.glGenTextures(1, texarr);
+            OpenGL.glBindTexture(OpenGL.GL_TEXTURE_2D, texarr[0]);
             // 32bpp ARGB lies in memory as B, G, R, A with no row padding.
             BitmapData data = texture.LockBits(new Rectangle(0, 0, texture.Width, texture.Height),
                 ImageLockMode.ReadOnly, PixelFormat.Format32bppArgb);
