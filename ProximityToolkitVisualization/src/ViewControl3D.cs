@@ -34,7 +34,7 @@ namespace ProximityToolkit.Visualization
                     Drawing();
                 else
                 {
-                    OpenGL.glClear((uint)(OpenGL.GL_COLOR_BUFFER_BIT|OpenGL.GL_DEPTH_BUFFER_BIT));
+                    OpenGL.glClear(OpenGL.GL_COLOR_BUFFER_BIT|OpenGL.GL_DEPTH_BUFFER_BIT);
                     OpenGL.glLoadIdentity();
                 }
             }
@@ -59,7 +59,7 @@ namespace ProximityToolkit.Visualization
                 // LEQUAL rather than LESS lets a shape drawn again at the same depth still pass
                 // the depth test, such as an outline over a fill.
                 OpenGL.glDepthFunc(OpenGL.GL_LEQUAL);
-                OpenGL.glHint((uint)OpenGL.GL_PERSPECTIVE_CORRECTION_HINT, (uint)OpenGL.GL_NICEST);
+                OpenGL.glHint(OpenGL.GL_PERSPECTIVE_CORRECTION_HINT, OpenGL.GL_NICEST);
 
                 return;
             }
@@ -182,7 +182,7 @@ namespace ProximityToolkit.Visualization
         /// </summary>
         protected virtual void glDraw()
         {
-            OpenGL.glClear((uint)(OpenGL.GL_COLOR_BUFFER_BIT | OpenGL.GL_DEPTH_BUFFER_BIT));
+            OpenGL.glClear(OpenGL.GL_COLOR_BUFFER_BIT | OpenGL.GL_DEPTH_BUFFER_BIT);
             OpenGL.glLoadIdentity();
         }
 

@@ -232,7 +232,7 @@ namespace ProximityToolkit.Visualization
 
         public void DrawLine(Vector3[] points, bool closed)
         {
-            OpenGL.glBegin((uint)(closed ? OpenGL.GL_LINE_LOOP : OpenGL.GL_LINE_STRIP));
+            OpenGL.glBegin(closed ? OpenGL.GL_LINE_LOOP : OpenGL.GL_LINE_STRIP);
             foreach (Vector3 pt in points)
                 OpenGL.glVertex3d(pt.X, pt.Y, pt.Z);
             OpenGL.glEnd();
