@@ -67,7 +67,7 @@ namespace ProximityPaint
 			
 			shadeMenu.AddItem(new SideMenu.MenuItem("", Color.White, Color.DimGray));
 			shadeMenu.AddItem(new SideMenu.MenuItem("", Color.White, Color.Black));
-			// Mended: no colour was selected, so UpdateShades below read a null SelectedItem.
+			// UpdateShades below reads SelectedItem, so a colour is selected first.
 			colorMenu.SelectedIndex = 0;
 			// Index 4 is the unblended colour.
 			shadeMenu.SelectedIndex = 4;
@@ -108,8 +108,8 @@ namespace ProximityPaint
 		{
 			// Closes before the canvas exists, and Paint is only hooked after the canvas is
 			// created, so painting never sees a null bitmap.
-			// Mended: Application.Exit() here disposed the form while Mono's Application.Run was
-			// still showing it (ObjectDisposedException); it is closed once shown instead.
+			// It is closed once shown: Application.Exit() here would dispose the form while Mono's
+			// Application.Run is still showing it (ObjectDisposedException).
 			if(!presenceManager1.IsStarted)
 			{
 				BeginInvoke(new MethodInvoker(Close));
@@ -203,9 +203,9 @@ namespace ProximityPaint
 		private void presenceManager1_OnUpdated(object sender, EventArgs e)
 		{
 			// track pointing states
-			// Mended: these tested PointsToward, which also holds when the pointer aims beside the
-			// display, where DisplayCoordinates is null and .Value threw; so did the pencil's and the
-			// hat's handlers below.
+			// These test PointsAt, not PointsToward, which also holds when the pointer aims beside
+			// the display, where DisplayCoordinates is null and .Value throws; so do the pencil's and
+			// the hat's handlers below.
 			Point pencilpos = pencilfront != null && pencilfront.PointsAt ? pencilfront.DisplayCoordinates.Value : new Point(int.MaxValue, int.MaxValue);
 			Point hattracker = hatfront != null && hatfront.PointsAt ? hatfront.DisplayCoordinates.Value : new Point(int.MaxValue, int.MaxValue);
 			colorMenu.UpdatePoints(hattracker, pencilpos);
@@ -243,8 +243,8 @@ namespace ProximityPaint
 		
 		private void PencilToDisplay_OnUpdated(RelationEventArgs args)
 		{
-			// Mended: updates that came before Form1_Load drew into a canvas not yet made, and
-			// those before the hat's first update drew at a canvasloc not yet set.
+			// Updates that come before Form1_Load have no canvas to draw into, and those before the
+			// hat's first update no canvasloc to draw at.
 			if(canvas == null || canvassize.IsEmpty) return;
 			// front of the wand is the pencil
 			if(pencilfront != null && pencilfront.PointsToward)
@@ -317,7 +317,7 @@ namespace ProximityPaint
 		
 		private void HatToDisplay_OnUpdated(RelationEventArgs args)
 		{
-			// Mended: updates that came before Form1_Load read the size of a canvas not yet made.
+			// Updates that come before Form1_Load have no canvas to size.
 			if(canvas == null) return;
 			// look offset
 			if(hatfront != null && hatfront.PointsAt)
