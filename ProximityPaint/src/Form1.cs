@@ -82,12 +82,11 @@ namespace ProximityPaint
 		{
 			// blend is the weight of color1, and it must stay within 0..1 to keep channels within
 			// 0..255. The cast truncates, so white and red at 0.5 give (255, 127, 127).
-			Color blended = Color.FromArgb(
+			return Color.FromArgb(
 				(byte)(color1.A * blend + color2.A * (1f - blend)),
 				(byte)(color1.R * blend + color2.R * (1f - blend)),
 				(byte)(color1.G * blend + color2.G * (1f - blend)),
 				(byte)(color1.B * blend + color2.B * (1f - blend)));
-			return blended;
 		}
 		
 		private void UpdateShades()
