@@ -100,7 +100,7 @@ namespace ProximityServer.Calibration
 		/// the reason why it could not be done.</returns>
 		private bool ComputeCalibration()
 		{
-			int num = 0;
+			int count = 0;
 			Vector3 normAv = new Vector3(), xAxAv = new Vector3(), yAxAv = new Vector3(), oriAv = new Vector3();
 			double focalLength = 0;
 
@@ -154,21 +154,21 @@ namespace ProximityServer.Calibration
 					oriAv += ori;
 					focalLength += fL;
 					
-					num++;
+					count++;
 				}
 			}
 
-			if (num > 0)
+			if (count > 0)
 			{
 				// Each sample is summed and then divided by the count, so every accepted triple
 				// has equal weight. The axes are re-normalized because an average of unit vectors
 				// is shorter than one.
-				normAv /= (double)num;
+				normAv /= (double)count;
 				normAv.Normalize();
-				xAxAv /= (double)num;
+				xAxAv /= (double)count;
 				xAxAv.Normalize();
-				oriAv /= (double)num;
-				focalLength /= num;
+				oriAv /= (double)count;
+				focalLength /= count;
 
 				// The y axis is rebuilt from the averaged normal and x axis rather than taken from
 				// yAxAv, which keeps it at right angles to both.
@@ -190,7 +190,7 @@ namespace ProximityServer.Calibration
 
 			// False here means no triple passed both filters, and the corners and listeners have
 			// not been touched.
-			return (num > 0);
+			return (count > 0);
 		}
 
 		/// <summary>
@@ -210,8 +210,8 @@ namespace ProximityServer.Calibration
 			// The reference point lies opposite the pointer direction, so this vector points back
 			// toward the user. The normal is flipped whenever it makes less than 90 degrees with
 			// that vector, so it always faces away from the pointer.
-			Vector3 van = coords[0].Reference - coords[0].World;
-			if (normal.AnglePS(van).Radians < Math.PI / 2.0)
+			Vector3 toref = coords[0].Reference - coords[0].World;
+			if (normal.AnglePS(toref).Radians < Math.PI / 2.0)
 				normal *= -1;
 
 			normal.Normalize();
