@@ -88,7 +88,7 @@ namespace ProximityServer {
       inputTree1.Space = space;
 
       this.probwindow = new ProblemsWindow();
-      this.probwindow.Panel.ProblemsChanged += new EventHandler(problemPanel1_ProblemsChanged);
+      this.probwindow.Panel.ProblemsChanged += new EventHandler(probwindow_ProblemsChanged);
       this.probwindow.Panel.ModuleManager = modulemanager;
 
       //Handle Requested Tasks
@@ -245,8 +245,8 @@ namespace ProximityServer {
 
     public void LoadDisplaySettings() {
 			
-      List<DisplayPlane> f = new List<DisplayPlane>();
-      f.AddRange(space.Displays);
+      List<DisplayPlane> toremove = new List<DisplayPlane>();
+      toremove.AddRange(space.Displays);
 
       string displays = Settings.Default.Displays;
       // Each display is stored as one XML fragment, and the fragments are joined with '|'. Empty
@@ -269,34 +269,34 @@ namespace ProximityServer {
         }
         DisplayPlane dis = space.GetDisplay(name);
 
-        // A display whose XML fails to apply stays in f, so the cleanup loop below removes it
+        // A display whose XML fails to apply stays in toremove, so the cleanup loop below removes it
         // along with any display that was not in the settings.
         try {
           dis.FromXML(x);
-          f.Remove(dis);
+          toremove.Remove(dis);
         } catch {
         }
       }
       //Remove displays that didn't come from settings file
-      while (f.Count > 0) {
-        space.RemoveDisplay(f[0].Name);
-        f.RemoveAt(0);
+      while (toremove.Count > 0) {
+        space.RemoveDisplay(toremove[0].Name);
+        toremove.RemoveAt(0);
       }
     }
 
     public void SaveDisplaySettings() {
-      string a = "";
+      string xml = "";
 			// The displays are enumerated under DisplayLock, so the collection is not changed by
 			// another thread while it is being serialized.
 			lock (space.DisplayLock) {
 				foreach (PresenceBase pb in space.Displays) {
-					a += ((DisplayPlane)pb).ToXML().OuterXml + "|";
+					xml += ((DisplayPlane)pb).ToXML().OuterXml + "|";
 				}
 			}
       // Trim drops the trailing separator left by the loop; two displays give "A|B|", which is
       // stored as "A|B". The load side splits on the same '|'.
-      a = a.Trim(new char[] { '|' });
-      Settings.Default.Displays = a;
+      xml = xml.Trim(new char[] { '|' });
+      Settings.Default.Displays = xml;
       Settings.Default.Save();
     }
 
@@ -325,12 +325,12 @@ namespace ProximityServer {
     }
 
     public void SaveVolumeSettings() {
-      string a = "";
+      string xml = "";
 			foreach (Volume v in space.Volumes) {
-				a += v.ToXML().OuterXml + "|";
+				xml += v.ToXML().OuterXml + "|";
 			}
-      a = a.TrimEnd(new char[] { '|' });
-      Settings.Default.Volumes = a;
+      xml = xml.TrimEnd(new char[] { '|' });
+      Settings.Default.Volumes = xml;
       Settings.Default.Save();
     }
 
@@ -338,8 +338,8 @@ namespace ProximityServer {
       // Volumes and devices are cleared before reloading, so a load fully replaces the current set
       // with what is stored. A cancelled edit is reverted this way.
       space.ClearVolumes();
-      string[] a = Settings.Default.Volumes.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-      foreach (string s in a) {
+      string[] fragments = Settings.Default.Volumes.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+      foreach (string s in fragments) {
         XmlDocument x = new XmlDocument();
         x.XmlResolver = null;
         x.LoadXml(s);
@@ -348,20 +348,20 @@ namespace ProximityServer {
     }
 
     public void SaveDeviceSettings() {
-      string a = "";
+      string xml = "";
 			foreach (CaptureDevice d in space.Devices) {
 				Console.WriteLine(d.Name);
-				a += d.ToXML().OuterXml + "|";
+				xml += d.ToXML().OuterXml + "|";
 			}
-      a = a.TrimEnd(new char[] { '|' });
-      Settings.Default.Devices = a;
+      xml = xml.TrimEnd(new char[] { '|' });
+      Settings.Default.Devices = xml;
       Settings.Default.Save();
     }
 
     public void LoadDeviceSettings() {
       space.ClearDevices();
-      string[] a = Settings.Default.Devices.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
-      foreach (string s in a) {
+      string[] fragments = Settings.Default.Devices.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+      foreach (string s in fragments) {
         XmlDocument x = new XmlDocument();
         x.XmlResolver = null;
         x.LoadXml(s);
@@ -659,7 +659,7 @@ namespace ProximityServer {
       }
     }
 
-    void problemPanel1_ProblemsChanged(object sender, EventArgs e) {
+    void probwindow_ProblemsChanged(object sender, EventArgs e) {
       int problems = probwindow.Panel.ProblemCount;
       int warnings = probwindow.Panel.WarningCount;
       // With no problems and no warnings, the icon and text are left as they were, but the label
