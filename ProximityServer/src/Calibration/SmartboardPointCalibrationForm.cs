@@ -163,11 +163,11 @@ namespace ProximityServer.Calibration
 				// Each sample is summed and then divided by the count, so every accepted triple
 				// has equal weight. The axes are re-normalized because an average of unit vectors
 				// is shorter than one.
-				normAv /= (double)count;
+				normAv /= count;
 				normAv.Normalize();
-				xAxAv /= (double)count;
+				xAxAv /= count;
 				xAxAv.Normalize();
-				oriAv /= (double)count;
+				oriAv /= count;
 				focalLength /= count;
 
 				// The y axis is rebuilt from the averaged normal and x axis rather than taken from
