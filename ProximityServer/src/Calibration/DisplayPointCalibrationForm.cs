@@ -256,8 +256,7 @@ namespace ProximityServer.Calibration {
 			// The 40 px box matches the outer target circle drawn in Paint. The instruction panel
 			// jumps to the opposite corner whenever it would cover that box.
 			Rectangle cursorbounds = new Rectangle(selcoord.Screen.X - 20, selcoord.Screen.Y - 20, 40, 40);
-			Rectangle bounds = pnlStep4.Bounds;
-			if(bounds.Contains(cursorbounds) || pnlStep4.Bounds.IntersectsWith(cursorbounds)) {
+			if(pnlStep4.Bounds.Contains(cursorbounds) || pnlStep4.Bounds.IntersectsWith(cursorbounds)) {
 				if(pnlStep4.Anchor.Equals(AnchorStyles.Bottom | AnchorStyles.Right)) {
 					pnlStep4.Anchor = AnchorStyles.Top | AnchorStyles.Left;
 					pnlStep4.Top = 20;

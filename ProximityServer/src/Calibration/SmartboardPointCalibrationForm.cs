@@ -204,9 +204,7 @@ namespace ProximityServer.Calibration
 			vL.Normalize();
 			Vector3 vR = coords[2].World - coords[1].World;
 			vR.Normalize();
-			Vector3 normal = new Vector3();
-
-			normal = vL.CrossProduct(vR);
+			Vector3 normal = vL.CrossProduct(vR);
 			// The reference point lies opposite the pointer direction, so this vector points back
 			// toward the user. The normal is flipped whenever it makes less than 90 degrees with
 			// that vector, so it always faces away from the pointer.
