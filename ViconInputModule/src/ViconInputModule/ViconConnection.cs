@@ -574,16 +574,16 @@ namespace ViconInputModule
         }
 
         double[] GetDataPacket() {
-            // Despite its name, this value is the number of 8-byte doubles that follow. If the
+            // The count is the number of 8-byte doubles that follow. If the
             // stream ends early, a shorter array is returned, and UpdateData then sees a length
             // mismatch.
-            int frameNumber = GetInt();
-            if (frameNumber < 0)
-                throw new Exception("Invalid data packet length received: " + frameNumber);
+            int count = GetInt();
+            if (count < 0)
+                throw new Exception("Invalid data packet length received: " + count);
 
             List<double> doubleBuffer = new List<double>();
             byte[] data = new byte[doubleBytes];
-            for (int i = 0; i < frameNumber; i++) {
+            for (int i = 0; i < count; i++) {
                 if (ReadFully(data, doubleBytes) < doubleBytes)
                     break;
                 doubleBuffer.Add(BitConverter.ToDouble(data, 0));
