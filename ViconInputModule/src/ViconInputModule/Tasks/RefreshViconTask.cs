@@ -52,12 +52,12 @@ namespace ViconInputModule.Tasks
         #region Event Handlers
 
         /// <summary>
-        /// Unsubscribes from VisibleChanged although it is named after SizeChanged; it marks the
+        /// Unsubscribes from VisibleChanged; it marks the
         /// task successful and signals that it has finished.
         /// </summary>
-        private void pnl_SizeChanged(object sender, EventArgs e)
+        private void pnl_VisibleChanged(object sender, EventArgs e)
         {
-            ((Panel)sender).VisibleChanged -= pnl_SizeChanged;
+            ((Panel)sender).VisibleChanged -= pnl_VisibleChanged;
             successful = true;
             SignalFinished();
         }
