@@ -520,8 +520,7 @@ namespace ViconInputModule
             byte[] data = new byte[intBytes];
             
             data = GetBytes(intBytes);
-            int ndata = BitConverter.ToInt32(data, 0);
-            return ndata;
+            return BitConverter.ToInt32(data, 0);
         }
 
         String GetString() {
@@ -534,9 +533,7 @@ namespace ViconInputModule
             byte[] data = new byte[doubleBytes];
             data = GetBytes(doubleBytes);
 
-            double ndata = BitConverter.ToDouble(data, 0);
-            
-            return ndata;
+            return BitConverter.ToDouble(data, 0);
         }
 
         EPacket GetReplyHeader(EPacket packetType) {
