@@ -97,7 +97,7 @@ namespace ProximityToolkit.Presence {
     public ICollidible CollisionObject {
       // The line segment itself serves as the collision volume, so collisions and rendering follow
       // the stick's points.
-      get { return this.line as ICollidible; }
+      get { return this.line; }
     }
 
     [Description("Gets the collidible type for this presence.")]

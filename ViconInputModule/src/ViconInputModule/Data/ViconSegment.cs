@@ -149,7 +149,7 @@ namespace ViconInputModule.Data {
       }
       // Confidence is the share of markers seen, e.g. 3 of 4 visible gives 0.75; with no markers
       // it is 0.
-      this.confidence = (this.markers.Count > 0)? (float)markerstrength / (float)this.markers.Count: 0;
+      this.confidence = (this.markers.Count > 0)? (float)markerstrength / this.markers.Count: 0;
 
       //Update the transform matrix
       if (rootjoint != null) {

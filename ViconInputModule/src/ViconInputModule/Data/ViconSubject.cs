@@ -226,7 +226,7 @@ namespace ViconInputModule.Data {
         visible = visible || m.IsVisible;
         if (m.IsVisible) markerstrength++;
       }
-      this.confidence = (this.markers.Count > 0)? (float)markerstrength / (float)this.markers.Count: 0;
+      this.confidence = (this.markers.Count > 0)? (float)markerstrength / this.markers.Count: 0;
       this.SetVisible(visible);
       //Update segments
       foreach (ViconSegment s in this.Segments) { 
