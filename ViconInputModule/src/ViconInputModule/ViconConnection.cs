@@ -401,7 +401,7 @@ namespace ViconInputModule
         /// </summary>
         private void SendPacket(EPacket packet) {
             SendInt((int)packet);
-            SendInt(0);
+            SendInt((int)EType.ERequest);
         }
 
         private void SendBytes(byte[] buffer, int size)
