@@ -15,11 +15,11 @@ namespace ViconInputModule.Data {
 		internal double value = 0;
 		internal string subject = "", marker = "", label = "";
 
-		public DataTag(int index, string subject, string marker, string tag) {
+		public DataTag(int index, string subject, string marker, string label) {
 			this.index = index;
 			this.subject = subject;
 			this.marker = marker;
-			this.label = tag;
+			this.label = label;
 		}
 
 		[Description("Gets the index of the tag in the tag list.")]		
