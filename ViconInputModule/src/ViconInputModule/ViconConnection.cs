@@ -401,7 +401,7 @@ namespace ViconInputModule
         /// </summary>
         private void SendPacket(EPacket packet) {
             SendInt((int)packet);
-            SendInt(0);
+            SendInt((int)EType.ERequest);
         }
 
         private void SendBytes(byte[] buffer, int size)
@@ -520,8 +520,7 @@ namespace ViconInputModule
             byte[] data = new byte[intBytes];
             
             data = GetBytes(intBytes);
-            int ndata = BitConverter.ToInt32(data, 0);
-            return ndata;
+            return BitConverter.ToInt32(data, 0);
         }
 
         String GetString() {
@@ -534,9 +533,7 @@ namespace ViconInputModule
             byte[] data = new byte[doubleBytes];
             data = GetBytes(doubleBytes);
 
-            double ndata = BitConverter.ToDouble(data, 0);
-            
-            return ndata;
+            return BitConverter.ToDouble(data, 0);
         }
 
         EPacket GetReplyHeader(EPacket packetType) {
@@ -574,16 +571,16 @@ namespace ViconInputModule
         }
 
         double[] GetDataPacket() {
-            // Despite its name, this value is the number of 8-byte doubles that follow. If the
+            // The count is the number of 8-byte doubles that follow. If the
             // stream ends early, a shorter array is returned, and UpdateData then sees a length
             // mismatch.
-            int frameNumber = GetInt();
-            if (frameNumber < 0)
-                throw new Exception("Invalid data packet length received: " + frameNumber);
+            int count = GetInt();
+            if (count < 0)
+                throw new Exception("Invalid data packet length received: " + count);
 
             List<double> doubleBuffer = new List<double>();
             byte[] data = new byte[doubleBytes];
-            for (int i = 0; i < frameNumber; i++) {
+            for (int i = 0; i < count; i++) {
                 if (ReadFully(data, doubleBytes) < doubleBytes)
                     break;
                 doubleBuffer.Add(BitConverter.ToDouble(data, 0));
