@@ -571,9 +571,8 @@ namespace ViconInputModule
         }
 
         double[] GetDataPacket() {
-            // The count is the number of 8-byte doubles that follow. If the
-            // stream ends early, a shorter array is returned, and UpdateData then sees a length
-            // mismatch.
+            // The count is the number of 8-byte doubles that follow. If the stream ends early, a
+            // shorter array is returned, and UpdateData then sees a length mismatch.
             int count = GetInt();
             if (count < 0)
                 throw new Exception("Invalid data packet length received: " + count);

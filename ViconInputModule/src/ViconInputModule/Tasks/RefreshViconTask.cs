@@ -52,8 +52,8 @@ namespace ViconInputModule.Tasks
         #region Event Handlers
 
         /// <summary>
-        /// Unsubscribes from VisibleChanged; it marks the
-        /// task successful and signals that it has finished.
+        /// Unsubscribes from VisibleChanged; it marks the task successful and signals that it has
+        /// finished.
         /// </summary>
         private void pnl_VisibleChanged(object sender, EventArgs e)
         {
